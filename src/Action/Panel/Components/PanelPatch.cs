@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+using TCar;
+
+namespace TCar
+{
+[Serializable]
+public class PanelPatch
+{
+    public GameObject go;
+    public PanelSprite[] sprites;
+
+    public PanelPatch( GameObject gob )
+    {
+        go = gob;
+        GameObject[] gobzsprites  = ObjectLoader.loadGameObjects( gob.transform );
+        sprites = ObjectLoader.loadSprites(gobzsprites);
+    }
+
+    public void setRect( float px, float py, float sx, float sy )
+    {
+        go.transform.localPosition = new Vector3(px, py, go.transform.localPosition.z);
+        go.transform.localScale = new Vector3(sx, sy, go.transform.localScale.z);
+    }
+
+    public void setAlpha( float a )
+    {
+    	foreach( PanelSprite sprite in sprites )
+        	sprite.setAlpha(a);
+    }
+}
+
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+
+namespace TCar
+{
+	public class ItemMaster
+	{
+		public static List<ItemControl> items;
+		public static ItemControl itemNone = null;
+
+		public ItemMaster()
+		{
+		}
+
+		public static void init()
+		{
+			items = new List<ItemControl>();
+			inloadItems();
+			itemNone = itemControl(ItemType.None);
+		}
+
+		public static ItemControl itemControl(ItemType t)
+		{
+			int             i = (int) t;
+			ItemControl icon = items[i];
+			return icon;
+		}
+//..............................................................
+// Load
+
+		private static void inloadItems()
+		{
+			int i = 0;
+			Transform root = ObjectLoader.findTransform(GamePath.GameCon + "Items");
+			foreach(Transform tr in root)
+			{	ItemControl icon = tr.GetComponent<ItemControl>();
+				if(icon != null)
+				{	icon.init(i++);
+					items.Add(icon);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TCar
+{
+	public class GuiPanels: MonoBehaviour
+	{
+	}
+}
