@@ -287,7 +287,7 @@ namespace TCar
     /**************************************/
     private void trySelfDestruction()
     {
-      if (CarNuker.o.phase == CarNuker.Phase.Start)
+      if (CarNuker.o.phase == CarNuker.Phase.Off)
       {
         cc.health.broken = 0;
         cc.sub.engine.makeStop();

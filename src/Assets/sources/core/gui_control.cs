@@ -800,7 +800,7 @@ namespace TCar
         public void updateInputs(CarActions actions)
         {
             //don't process when dialog being browsed
-            if (gd.book.state != ChatState.Off)
+            if (gd.book.state != DiaBook.Closed)
             {
                 return;
             }

@@ -75,6 +75,7 @@ public class BusControl : CarSubControl
 
 		doors.updateState();
 		doors.animate();
+		updateFlags();
 
 		// only work when found next bus-stop
 		router.findNextGoal( SceneGoalType.BusStop );

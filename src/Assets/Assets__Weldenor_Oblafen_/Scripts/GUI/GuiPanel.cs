@@ -185,8 +185,8 @@ namespace TCar
 			loadPanelText();
 			computeSize();
 
-			tween.alpha.set(0f, 1f, 2f);
-			tween.width.set(body.wmin, body.width, 20f);
+			tween.alpha.set(0f, 1f, 2f, true);
+			tween.width.set(body.wmin, body.width, 20f, true);
 			tween.height.set(body.hmin, body.height, 20f, false);
 			tween.iroll.set(0f, 1, 0f, false);
 			head.showTitleText(0);
@@ -217,7 +217,7 @@ namespace TCar
 			tween.height.on = false;
 			head.showTitleText(2);
 			body.showCaption(2);
-			body.setTyping(0f, 1, 2f);
+			body.setTyping(0f, 1, 2f, true);
 			setFlow(PanelFlow.Texting);
 		}
 		
@@ -235,7 +235,7 @@ namespace TCar
 			
 			if(fadeOut.use())
 			{
-				tween.alpha.set(1f,  0, 2f);
+				tween.alpha.set(1f,  0, 2f, true);
 				setFlow(PanelFlow.Closing);
 			}
 		}
@@ -304,11 +304,11 @@ namespace TCar
 			{
 				if(delta < 0)
 				{
-					tween.iroll.set(0f,  1,  4f);
+					tween.iroll.set(0f,  1,  4f, true);
 				}
 				if(delta > 0)
 				{
-					tween.iroll.set(0f, -1,  4f);
+					tween.iroll.set(0f, -1,  4f, true);
 				}
 			}
 			

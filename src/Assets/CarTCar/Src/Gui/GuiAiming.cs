@@ -96,7 +96,7 @@ namespace TCar
 					gso.transform.Find ("sym1").GetComponent<SpriteRenderer> ().sprite = sp;
 					go.id = gid;
 					go.oi = oi;
-					go.gtype = GismoType.Norm;
+					go.gtype = GismoType.ThisCar;
 					gso.name = "g" + gid.ToString ("00") + suffix;
 					gso.transform.parent = Gismos.transform;
 					gso.transform.localPosition = gismoNorm.transform.localPosition;

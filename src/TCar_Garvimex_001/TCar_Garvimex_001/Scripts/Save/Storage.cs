@@ -132,6 +132,7 @@ namespace TCar.Save {
 		}
 
 		public static void reload() {
+			GameBase.reload();
 			gamesCollect();
 			gamesPrepare();
 			browser.reset();

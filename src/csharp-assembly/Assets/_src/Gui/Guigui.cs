@@ -139,11 +139,11 @@ namespace TCar
         {
             CarHealth h = cc.health;
 
-            gear.setSprite(h.body, 1);
+            gear.setSprite(h.gear, 1);
             body.setSprite(h.body, 2);
 
             gear.setColor(h.gear, h.gear.value);
-            body.setColor(h.body, h.gear.value);
+            body.setColor(h.body, h.body.value);
         }
     }
 

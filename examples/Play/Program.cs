@@ -1,0 +1,159 @@
+// The host example: does the engine's part for TCar. It builds the scene (Scene.cs), starts
+// GameControl, steps the frames and feeds the keys and taps of a script file or of stdin:
+//   key K | hold K N | tap PATH | wait N | show PATH | quit
+// It prints what a player sees and hears: on-screen texts as they appear or change, sounds as
+// they start, and the Debug lines.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace TCar.Play
+{
+    public static class Program
+    {
+        public const float frameTime = 1f / 30f;
+
+        public static int Main(string[] args)
+        {
+            string file = null;
+            string data = Environment.GetEnvironmentVariable("TCAR_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "tcar-data");
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else file = args[i];
+            }
+            TextReader input = file != null ? new StreamReader(file) : Console.In;
+            Player player = new Player(Console.Out, data);
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                if (!player.command(line)) break;
+            }
+            return 0;
+        }
+    }
+
+    // One running game: the scene, the frame loop, the commands and what they print.
+    public class Player
+    {
+        TextWriter output;
+        Dictionary<TextMesh, string> shown = new Dictionary<TextMesh, string>();
+
+        public Player(TextWriter output, string dataPath)
+        {
+            this.output = output;
+            Engine.reset();
+            Engine.setScreen(800, 480);
+            Engine.setDataPath(dataPath);
+            Engine.played = a => output.WriteLine("sound " + a.name);
+            Scene.build();
+            step(1);
+        }
+
+        public bool command(string line)
+        {
+            string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#")) return true;
+            string arg = w.Length > 1 ? w[1].Trim() : "";
+            switch (w[0])
+            {
+                case "key": hold(arg, 1); break;
+                case "hold":
+                    string[] kn = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    hold(kn[0], int.Parse(kn[1])); break;
+                case "tap": tap(arg); break;
+                case "wait": step(int.Parse(arg)); break;
+                case "show": show(arg); break;
+                case "quit": return false;
+                default: output.WriteLine("? " + line); break;
+            }
+            return !Engine.quit;
+        }
+
+        public void step(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Engine.step(Program.frameTime);
+                printTexts();
+            }
+        }
+
+        void hold(string key, int frames)
+        {
+            KeyCode k = (KeyCode)Enum.Parse(typeof(KeyCode), key, true);
+            Engine.setKey(k, true);
+            step(frames);
+            Engine.setKey(k, false);
+        }
+
+        void tap(string path)
+        {
+            GameObject go = find(path);
+            Camera cam = go == null ? null : cameraFor(go);
+            if (cam == null) { output.WriteLine("tap: " + path + " is not on screen"); return; }
+            Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+            Engine.setMouse(new Vector3(p.x, p.y, 0), true);
+            step(1);
+            Engine.setMouse(new Vector3(p.x, p.y, 0), false);
+            step(1);
+        }
+
+        // The enabled camera that shows the object: the one whose pointer ray hits it first.
+        Camera cameraFor(GameObject go)
+        {
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                if (!cam.enabled) continue;
+                Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+                if (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) continue;
+                RaycastHit hit;
+                if (Physics.Raycast(cam.ScreenPointToRay(p), out hit, cam.farClipPlane) && hit.collider.transform.IsChildOf(go.transform)) return cam;
+            }
+            return null;
+        }
+
+        void show(string path)
+        {
+            GameObject go = find(path);
+            if (go == null) { output.WriteLine("show " + path + ": none"); return; }
+            Transform t = go.transform;
+            output.WriteLine("show " + path + ": position " + t.position.ToString("F2") + " heading " + t.eulerAngles.y.ToString("F1")
+                + (go.activeInHierarchy ? " shown" : " hidden"));
+        }
+
+        public static GameObject find(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            if (go != null) return go;
+            string[] parts = path.Split('/', 2);
+            foreach (GameObject root in Object.FindObjectsOfType<GameObject>())
+            {
+                if (root.name == parts[0] && root.transform.parent == null)
+                {
+                    Transform t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
+                    if (t != null) return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        // Each active text on screen, printed when it appears or changes (its shadows left out).
+        void printTexts()
+        {
+            foreach (TextMesh tm in Object.FindObjectsOfType<TextMesh>())
+            {
+                string n = tm.name;
+                if (n.StartsWith("sh")) continue;
+                string last;
+                shown.TryGetValue(tm, out last);
+                if (tm.text != last)
+                {
+                    shown[tm] = tm.text;
+                    if (!string.IsNullOrEmpty(tm.text)) output.WriteLine("text " + n + ": " + tm.text);
+                }
+            }
+        }
+    }
+}
