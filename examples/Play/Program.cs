@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace TCar.Play
 {
@@ -109,9 +110,15 @@ namespace TCar.Play
                 Vector3 p = cam.WorldToScreenPoint(go.transform.position);
                 if (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) continue;
                 RaycastHit hit;
-                if (Physics.Raycast(cam.ScreenPointToRay(p), out hit, cam.farClipPlane) && hit.collider.transform.IsChildOf(go.transform)) return cam;
+                if (Physics.Raycast(cam.ScreenPointToRay(p), out hit, cam.farClipPlane) && under(hit.collider.transform, go.transform)) return cam;
             }
             return null;
+        }
+
+        static bool under(Transform t, Transform root)
+        {
+            for (; t != null; t = t.parent) if (t == root) return true;
+            return false;
         }
 
         void show(string path)

@@ -4,7 +4,8 @@ namespace TCar
 {
     // Frame clock of the scripts. Sim stops the world by not updating it and sets the scale to 0,
     // but dialogs, blooms, chat, the score and the pause fade still animate with dtime in a pause,
-    // so dtime and ctime follow the engine's unscaled frame delta; the scale only records Sim's state.
+    // so the scale only records Sim's state; dtime is the engine's frame delta, slowed only by
+    // Time.timeScale (CarBreaker's slow motion).
     public static class Timing
     {
         public static float dtime;      // seconds of the last frame
@@ -20,7 +21,7 @@ namespace TCar
 
         public static void updateFrame()
         {
-            dtime = Time.unscaledDeltaTime;
+            dtime = Time.deltaTime;
             ctime += dtime;
         }
 

@@ -24,7 +24,7 @@ public static class MenuCon {
 
     // called by GameCon.enterMenu: the world pauses under the menu, the page is shown
     public static void enterAtPage(PageID pid) {
-        if (pid == PageID.iStart) GameBase.reload();
+        if (pid == PageID.iStart) GameBase.reload(); // the slot list; at launch the New game is the world as it starts
         GameCon.changePauseMode(1);
         browser.callPage(pages.all[(int)pid], pages.pGame);
     }

@@ -7,11 +7,9 @@ namespace TCar.Save {
     [Serializable]
     public class SaveCam {
 
-        public GameType type;
         public SaveTransform tm = new SaveTransform();
 
         public void export( CameraControl o, GameType type ) {
-            this.type = type;
             tm.export( o.mainCam.tm );
         }
     }

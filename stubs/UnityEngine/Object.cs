@@ -44,7 +44,9 @@ namespace UnityEngine
                     if (go.activeInHierarchy) found.Add(go);
             foreach (Component c in Engine.components)
                 if (type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) found.Add(c);
-            return found.ToArray();
+            var typed = (Object[])Array.CreateInstance(type, found.Count);   // SCRATCH (scene helper)
+            found.CopyTo(typed);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object => Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
