@@ -146,6 +146,18 @@ namespace TCar.Play
             return null;
         }
 
+        // the text's name, after its button or label where it is a part of one ("start/b1/text")
+        static string label(Transform t)
+        {
+            string n = t.name;
+            for (int i = 0; i < 2 && t.parent != null && (n.StartsWith("text") || n.StartsWith("b")); i++)
+            {
+                t = t.parent;
+                n = t.name + "/" + n;
+            }
+            return n;
+        }
+
         // Each active text on screen, printed when it appears or changes (its shadows left out).
         void printTexts()
         {
@@ -158,7 +170,7 @@ namespace TCar.Play
                 if (tm.text != last)
                 {
                     shown[tm] = tm.text;
-                    if (!string.IsNullOrEmpty(tm.text)) output.WriteLine("text " + n + ": " + tm.text);
+                    if (!string.IsNullOrEmpty(tm.text)) output.WriteLine("text " + label(tm.transform) + ": " + tm.text.Replace("\n", " / "));
                 }
             }
         }

@@ -23,7 +23,13 @@ namespace TCar.Play
             int i = path.LastIndexOf('/');
             go = new GameObject(path.Substring(i + 1));
             if (i < 0) { go.SetActive(false); roots.Add(go); }
-            else go.transform.parent = at(path.Substring(0, i)).transform;
+            else
+            {
+                go.transform.parent = at(path.Substring(0, i)).transform;
+                go.transform.localPosition = Vector3.zero;
+                go.transform.localRotation = Quaternion.identity;
+                go.transform.localScale = Vector3.one;
+            }
             made[path] = go;
             return go;
         }
@@ -154,13 +160,13 @@ namespace TCar.Play
             {
                 string p = "SceneStatic/Roads/RoadS0" + i;
                 box(p, "Street", null, new Vector3(4, 0.1f, 10));
-                at(p, 0, -0.05f, i * 10 - 10);
+                at(p, 0, -0.06f, i * 10 - 10);   // just under the ground's top: the wheels roll on the ground
             }
             for (int i = 0; i < 2; i++)
             {
                 string p = "SceneStatic/Roads/RoadD0" + i;
                 box(p, "Street", null, new Vector3(4, 0.1f, 4));
-                at(p, 0, -0.05f, 30 + i * 10);
+                at(p, 0, -0.06f, 30 + i * 10);
             }
 
             // bus stations and a gas station, away from the cars
@@ -174,7 +180,7 @@ namespace TCar.Play
             string g = "SceneStatic/GasStations/GasStation0";
             add<GasStationControl>(g);
             box(g, null, null, new Vector3(4, 2, 4)).isTrigger = true;
-            at(g, -8, 1, 40);
+            at(g, -20, 1, 60);
 
             // SceneControl with its stop lights and toys
             add<SceneControl>("Scene");
@@ -200,7 +206,6 @@ namespace TCar.Play
                 GuyControl guy = add<GuyControl>(p);
                 guy.id = i;
                 add<Rigidbody>(p).isKinematic = true;
-                guy.kinex.init(at(p));   // serialized as Unity would keep it: the save export reads it before the crowd starts
                 box(p, null, "Guy", new Vector3(0.4f, 1.6f, 0.4f)).center = new Vector3(0, 0.8f, 0);
                 foreach (string part in new[] { "Neck0/Head0", "Arm1/Arm11", "Arm2/Arm22", "Leg1/Leg11", "Leg2/Leg22" }) mesh(p + "/" + part);
             }
@@ -361,15 +366,18 @@ namespace TCar.Play
             at(r, x, 0, z);
             at(r).layer = layer("Car");
             Rigidbody rb = add<Rigidbody>(r);
-            rb.mass = bus ? 8 : 1;
+            rb.mass = bus ? 6000 : 700;
+            rb.drag = 0.5f;
             CarControl cc = add<CarControl>(r);
             add<DamageControl>(r);
             CarSubControl sub = bus ? (CarSubControl)add<BusControl>(r) : add<MiniControl>(r);
 
-            box(c, "Car", null, size).center = new Vector3(0, size.y / 2 + 0.05f, 0);
+            // the body rides above the wheels: the wheel colliders touch the ground (Gear), the body box (Body) does not
+            float wr = bus ? 0.4f : 0.3f;
+            box(c, "Car", null, size).center = new Vector3(0, size.y / 2 + wr, 0);
             // car trigger: same box as the body, out of the structure rays
             BoxCollider trig = box(r + "/Trigger", "Ignore Raycast", bus ? "TriggerBus" : "TriggerMini", size);
-            trig.center = new Vector3(0, size.y / 2 + 0.05f, 0);
+            trig.center = new Vector3(0, size.y / 2 + wr, 0);
             trig.isTrigger = true;
             add<CarTrigger>(r + "/Trigger");
 
@@ -379,20 +387,22 @@ namespace TCar.Play
             MeshRenderer[] lamps = new MeshRenderer[4];
             string[] lampPaths = { "LightsF/L10", "LightsF/L20", "LightsB/L10", "LightsB/L20" };
             for (int i = 0; i < 4; i++) lamps[i] = mesh(c + "/" + lampPaths[i]);
-            at(c + "/Exhaust/Outlet", 0, 0.3f, -size.z / 2);
+            at(c + "/Exhaust/Outlet", 0, 0.4f, -size.z / 2);
             mesh(c + "/Exhaust/Pipe");
             string[] wheels = { "WheelFL", "WheelFR", "WheelBL", "WheelBR" };
             GameObject[] w = new GameObject[4];
             for (int i = 0; i < 4; i++)
             {
                 mesh(c + "/Wheels/" + wheels[i]);
-                w[i] = at(c + "/Wheels/" + wheels[i], i % 2 == 0 ? -size.x / 2 : size.x / 2, 0.3f, i < 2 ? size.z / 3 : -size.z / 3);
+                add<SphereCollider>(c + "/Wheels/" + wheels[i]).radius = wr;
+                w[i] = at(c + "/Wheels/" + wheels[i], i % 2 == 0 ? -size.x / 2 : size.x / 2, wr, i < 2 ? size.z / 3 : -size.z / 3);
+                w[i].layer = layer("Car");
             }
             MeshRenderer[] win = new MeshRenderer[4];
             for (int i = 0; i < 4; i++) win[i] = mesh(c + "/Body/Windows/W0" + (i + 1));
             mesh(c + "/Body/Roof");
-            text(c + "/Banner/Text");
-            at(c + "/Banner", 0, size.y + 0.5f, 0);
+            text(c + "/Banner");
+            at(c + "/Banner", 0, size.y + 1, 0);
 
             cc.type = bus ? CarType.Bus : CarType.Mini;
             cc.stats.fuelCapacity = bus ? 80 : 40;
@@ -467,46 +477,46 @@ namespace TCar.Play
             // icons: tagged colliders on layer Gui, each with a ring sprite
             GuiItems it = gc.items;
             GuiSprites sp = gc.sprites;
-            sp.ringA = icon(h + "/BonA", "IconA", -7.5f, 1.5f, ref it.bonA);
-            sp.ringN = icon(h + "/BonN", "IconN", -7.5f, 2.5f, ref it.bonN);
-            sp.ringT = icon(h + "/BonT", "IconT", -7.5f, 0.5f, ref it.bonT);
-            sp.ringL = icon(h + "/BonL", "IconL", -7.5f, -0.5f, ref it.bonL);
-            sp.ringV = icon(h + "/BonV", "IconV", -7.5f, -1.5f, ref it.bonV);
-            sp.ringR = icon(h + "/BonR", "IconR", -7.5f, -2.5f, ref it.bonR);
-            sp.ringC = icon(h + "/BonC", "IconC", 7.5f, 2.5f, ref it.bonC);
-            sp.ringD = icon(h + "/BonD", "IconD", 7.5f, 1.5f, ref it.bonD);
-            sp.ringE = icon(h + "/BonE", "IconE", 7.5f, 0.5f, ref it.bonE);
-            icon(h + "/Menu", "IconMenu", 7.5f, 4.3f, ref it.menu);
-            icon(h + "/BonP", "IconP", -4, 4.4f, ref it.bonP);
-            icon(h + "/Bon1", "Icon1", -3, 4.4f, ref it.bon1);
-            icon(h + "/Bon2", "Icon2", -2, 4.4f, ref it.bon2);
-            icon(h + "/Bon3", "Icon3", -1, 4.4f, ref it.bon3);
-            icon(h + "/Bon4", "Icon4", 0, 4.4f, ref it.bon4);
+            sp.ringA = icon(h + "/IconA", "IconA", -7.5f, 1.5f, ref it.bonA);
+            sp.ringN = icon(h + "/IconN", "IconN", -7.5f, 2.5f, ref it.bonN);
+            sp.ringT = icon(h + "/IconT", "IconT", -7.5f, 0.5f, ref it.bonT);
+            sp.ringL = icon(h + "/IconL", "IconL", -7.5f, -0.5f, ref it.bonL);
+            sp.ringV = icon(h + "/IconV", "IconV", -7.5f, -1.5f, ref it.bonV);
+            sp.ringR = icon(h + "/IconR", "IconR", -7.5f, -2.5f, ref it.bonR);
+            sp.ringC = icon(h + "/IconC", "IconC", 7.5f, 2.5f, ref it.bonC);
+            sp.ringD = icon(h + "/IconD", "IconD", 7.5f, 1.5f, ref it.bonD);
+            sp.ringE = icon(h + "/IconE", "IconE", 7.5f, 0.5f, ref it.bonE);
+            icon(h + "/IconMenu", "IconMenu", 7.5f, 4.3f, ref it.menu);
+            icon(h + "/IconP", "IconP", -4, 4.4f, ref it.bonP);
+            icon(h + "/Icon1", "Icon1", -3, 4.4f, ref it.bon1);
+            icon(h + "/Icon2", "Icon2", -2, 4.4f, ref it.bon2);
+            icon(h + "/Icon3", "Icon3", -1, 4.4f, ref it.bon3);
+            icon(h + "/Icon4", "Icon4", 0, 4.4f, ref it.bon4);
             GameObject none = null;
-            icon(h + "/Top", "IconTop", 7.5f, 3.4f, ref none);
-            icon(h + "/Nav1", "IconNav1", -4, -4.3f, ref none);
-            icon(h + "/Nav2", "IconNav2", 4, -4.3f, ref none);
-            icon(h + "/Hand", "IconHand", 2, -4.3f, ref it.hand);
-            icon(h + "/Dial", "IconDial", 0, -4.3f, ref it.dialog);
+            icon(h + "/IconTop", "IconTop", 7.5f, 3.4f, ref none);
+            icon(h + "/IconNav1", "IconNav1", -4, -4.3f, ref none);
+            icon(h + "/IconNav2", "IconNav2", 4, -4.3f, ref none);
+            icon(h + "/IconHand", "IconHand", 2, -4.3f, ref it.hand);
+            icon(h + "/IconDial", "IconDial", 0, -4.3f, ref it.dialog);
             at(h + "/Rose", 6.5f, -3.5f, 0);
             it.rose = at(h + "/Rose");
-            sp.ringUp = icon(h + "/Rose/Up", "IconUp", 0, 0.8f, ref none); sp.arrowUp = at(h + "/Rose/Up").GetComponent<SpriteRenderer>();
-            sp.ringDn = icon(h + "/Rose/Down", "IconDown", 0, -0.8f, ref none); sp.arrowDn = at(h + "/Rose/Down").GetComponent<SpriteRenderer>();
-            sp.ringLt = icon(h + "/Rose/Left", "IconLeft", -0.8f, 0, ref none); sp.arrowLt = at(h + "/Rose/Left").GetComponent<SpriteRenderer>();
-            sp.ringRt = icon(h + "/Rose/Right", "IconRight", 0.8f, 0, ref none); sp.arrowRt = at(h + "/Rose/Right").GetComponent<SpriteRenderer>();
+            sp.ringUp = icon(h + "/Rose/IconUp", "IconUp", 0, 0.8f, ref none); sp.arrowUp = at(h + "/Rose/IconUp").GetComponent<SpriteRenderer>();
+            sp.ringDn = icon(h + "/Rose/IconDown", "IconDown", 0, -0.8f, ref none); sp.arrowDn = at(h + "/Rose/IconDown").GetComponent<SpriteRenderer>();
+            sp.ringLt = icon(h + "/Rose/IconLeft", "IconLeft", -0.8f, 0, ref none); sp.arrowLt = at(h + "/Rose/IconLeft").GetComponent<SpriteRenderer>();
+            sp.ringRt = icon(h + "/Rose/IconRight", "IconRight", 0.8f, 0, ref none); sp.arrowRt = at(h + "/Rose/IconRight").GetComponent<SpriteRenderer>();
             sp.spriteNone = new Sprite(); sp.spriteHome = new Sprite(); sp.spriteTree = new Sprite(); sp.spriteCar = new Sprite();
             sp.spriteHomeGlow = new Sprite(); sp.spriteTreeGlow = new Sprite(); sp.spriteCarGlow = new Sprite(); sp.spriteWheel = new Sprite();
 
             // dial, hand, gismo icons, center
             GuiIcon2 dial = gc.icons.dial;
             dial.go = it.dialog;
-            dial.ring1 = sprite(h + "/Dial/Ring1").gameObject;
-            dial.ring2 = sprite(h + "/Dial/Ring2").gameObject;
-            dial.sym1 = sprite(h + "/Dial/Sym1");
-            dial.sym2 = sprite(h + "/Dial/Sym2");
-            dial.symG1 = sprite(h + "/Dial/SymG1").gameObject;
-            dial.symG2 = sprite(h + "/Dial/SymG2").gameObject;
-            dial.filler = sprite(h + "/Dial/Filler");
+            dial.ring1 = sprite(h + "/IconDial/Ring1").gameObject;
+            dial.ring2 = sprite(h + "/IconDial/Ring2").gameObject;
+            dial.sym1 = sprite(h + "/IconDial/Sym1");
+            dial.sym2 = sprite(h + "/IconDial/Sym2");
+            dial.symG1 = sprite(h + "/IconDial/SymG1").gameObject;
+            dial.symG2 = sprite(h + "/IconDial/SymG2").gameObject;
+            dial.filler = sprite(h + "/IconDial/Filler");
             gc.icons.hand.go = it.hand;
             gc.icons.hand.sym = it.hand.GetComponent<SpriteRenderer>();
             gc.icons.ghand.go = at(h + "/GHand");

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using TCar.Save;
-
 namespace TCar.Menu {
 
 public class MenuActions {
@@ -24,7 +22,6 @@ public static class MenuCon {
 
     // called by GameCon.enterMenu: the world pauses under the menu, the page is shown
     public static void enterAtPage(PageID pid) {
-        if (pid == PageID.iStart) GameBase.reload(); // the slot list; at launch the New game is the world as it starts
         GameCon.changePauseMode(1);
         browser.callPage(pages.all[(int)pid], pages.pGame);
     }

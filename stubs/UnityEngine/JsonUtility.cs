@@ -16,6 +16,7 @@ namespace UnityEngine
         {
             ContractResolver = new UnityRules(),
             Culture = CultureInfo.InvariantCulture,
+            Converters = { new ObjectReference() },
         });
 
         public static string ToJson(object obj) => ToJson(obj, false);
@@ -45,7 +46,7 @@ namespace UnityEngine
         // Unity's rules: instance fields that are public or [SerializeField], not [NonSerialized], not readonly,
         // base class fields first, no properties; a field's type must be a primitive, string, enum (written as a number),
         // an engine struct (Vector3, Color...), a [Serializable] class or struct, or an array or List<T> of those.
-        // References to engine objects are left out. Nulls are written as "", [] or a new object; lists and arrays are replaced on read.
+        // References to engine objects are written as their instance ID, as Unity does. Nulls are written as "", [] or a new object; lists and arrays are replaced on read.
         class UnityRules : DefaultContractResolver
         {
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization ms)
@@ -79,7 +80,7 @@ namespace UnityEngine
             static bool fits(Type t, bool outer)
             {
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
-                if (typeof(Object).IsAssignableFrom(t)) return false;
+                if (typeof(Object).IsAssignableFrom(t)) return true;
                 if (t.IsArray) return outer && t.GetArrayRank() == 1 && fits(t.GetElementType(), false);
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return outer && fits(t.GetGenericArguments()[0], false);
                 if (t.Assembly == typeof(object).Assembly || t.IsAbstract || t.IsInterface) return false;
@@ -98,6 +99,27 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 object v = f.GetValue(target);
                 return v != null || !writing ? v : (t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : make(t));
+            }
+        }
+
+        // An engine object as {"instanceID": id}; read back as the live object with that ID (null if gone).
+        class ObjectReference : JsonConverter
+        {
+            public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
+            public override void WriteJson(JsonWriter w, object v, JsonSerializer s)
+            {
+                w.WriteStartObject();
+                w.WritePropertyName("instanceID");
+                w.WriteValue((Object)v != null ? ((Object)v).GetInstanceID() : 0);
+                w.WriteEndObject();
+            }
+            public override object ReadJson(JsonReader r, Type t, object existing, JsonSerializer s)
+            {
+                int id = 0;
+                if (r.TokenType == JsonToken.Null) return null;
+                while (r.Read() && r.TokenType != JsonToken.EndObject)
+                    if (r.TokenType == JsonToken.PropertyName && (string)r.Value == "instanceID") id = r.ReadAsInt32() ?? 0;
+                return id == 0 ? null : Object.findById(id);
             }
         }
 

@@ -44,9 +44,17 @@ namespace UnityEngine
                     if (go.activeInHierarchy) found.Add(go);
             foreach (Component c in Engine.components)
                 if (type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) found.Add(c);
-            var typed = (Object[])Array.CreateInstance(type, found.Count);   // SCRATCH (scene helper)
+            var typed = (Object[])Array.CreateInstance(type, found.Count);     // an array of the type asked for
             found.CopyTo(typed);
             return typed;
+        }
+
+        // the live object with this instance ID (JsonUtility's references), null if none
+        internal static Object findById(int id)
+        {
+            foreach (GameObject go in Engine.gameObjects) if (go.GetInstanceID() == id) return go;
+            foreach (Component c in Engine.components) if (c.GetInstanceID() == id) return c;
+            return null;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object => Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
