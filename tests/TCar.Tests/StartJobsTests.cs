@@ -1,0 +1,155 @@
+using TCar;
+using TCar.Menu;
+using UnityEngine;
+using Xunit;
+
+namespace TCar.Tests
+{
+    // Jobs 1-5, 9-11, 16 and 33, played through the host example.
+    public class StartJobsTests
+    {
+        static CarControl myCar => CarMaster.getMyCar().cc;
+
+        [Fact]
+        public void Job1StartShowsTheStartPageOverAPausedWorld()
+        {
+            Game g = new Game();
+            g.run("wait 40");
+            string seen = g.output.ToString();
+            foreach (string s in new[] { "start/b1/text: Start", "setup/b1/text: Setup", "opts/b1/text: Options", "exit/b1/text: Exit", "Header: Game Paused ::" })
+                Assert.Contains(s, seen);
+            Assert.Equal(GameMode.InMenu, GameCon.mode);
+            Assert.Same(MenuCon.pages.pStart, MenuCon.browser.page);
+            Assert.Equal(Sim.State.isPaused, Sim.state);
+        }
+
+        [Fact]
+        public void Job2NewGameFromTheMenuLeavesItIntoARunningGame()
+        {
+            Game g = Game.started();
+            Assert.Contains("confirm0/b1/text: Start New Game", g.output.ToString());
+            Assert.Equal(GameMode.InGame, GameCon.mode);
+            Assert.Equal(Sim.State.isRunning, Sim.state);
+            Assert.Null(MenuCon.browser.page);
+            Assert.True(myCar.taken);
+        }
+
+        [Fact]
+        public void Job3SetupSwitchesChangeTheirSettingAndText()
+        {
+            Game g = new Game();
+            g.run("wait 40", "tap Menu/pStart/Buttons/setup");
+            Assert.Same(MenuCon.pages.pSetup, MenuCon.browser.page);
+            string seen = g.run("tap Menu/pSetup/Buttons2/sound/off", "tap Menu/pSetup/Buttons2/grafix/faster");
+            Assert.True(GameSetup.Audio.disabled);
+            Assert.False(GameSetup.Grafix.useGroundDecoration);
+            Assert.Contains("Sound Off", seen);
+            Assert.Contains("Graphics Faster", seen);
+            g.run("tap Menu/pSetup/Buttons2/sound/on", "tap Menu/pSetup/Buttons1/back");
+            Assert.False(GameSetup.Audio.disabled);
+            Assert.Same(MenuCon.pages.pStart, MenuCon.browser.page);
+        }
+
+        [Fact]
+        public void Job4PauseStopsTheWorldAndResumeRestartsIt()
+        {
+            Game g = Game.started();
+            g.run("key E", "wait 30", "hold UpArrow 20");
+            string seen = g.run("key P", "wait 40");
+            Assert.Contains("Header: Game Paused ::", seen);
+            Assert.Equal(Sim.State.isPaused, Sim.state);
+            Vector3 at = myCar.transform.position;
+            g.run("wait 20");
+            Assert.True(Vector3.Distance(at, myCar.transform.position) < 0.01f);
+            Assert.Contains("Header: Game Running >>", g.run("key P", "hold UpArrow 20"));
+            Assert.True(Vector3.Distance(at, myCar.transform.position) > 0.5f);
+        }
+
+        [Fact]
+        public void Job5InGameMenuContinuesOrLeavesToTheStartPage()
+        {
+            Game g = Game.started();
+            string seen = g.run("key Escape", "wait 40");
+            Assert.Contains("cont/b1/text: Continue", seen);
+            Assert.Same(MenuCon.pages.pInGame, MenuCon.browser.page);
+            g.run("tap Menu/pInGame/Buttons/cont", "wait 40");
+            Assert.Equal(GameMode.InGame, GameCon.mode);
+            Assert.Equal(Sim.State.isRunning, Sim.state);
+            g.run("key Escape", "wait 40", "tap Menu/pInGame/Buttons/leave", "tap Menu/pConfirm/Buttons/confirm1", "wait 60");
+            Assert.Same(MenuCon.pages.pStart, MenuCon.browser.page);
+            Assert.Equal(GameMode.InMenu, GameCon.mode);
+        }
+
+        [Fact]
+        public void Job9EngineStartsRunsAndStops()
+        {
+            Game g = Game.started();
+            string seen = g.run("key E", "wait 2");
+            Assert.Equal(EngineState.Starting, myCar.sub.engine.state);
+            Assert.Contains("sound MiniMotorStart11", seen);
+            g.run("wait 60");
+            Assert.Equal(EngineState.Running, myCar.sub.engine.state);
+            Assert.True(myCar.devs.engine.isOn);
+            g.run("key E", "wait 2");
+            Assert.Equal(EngineState.Stopping, myCar.sub.engine.state);
+            g.run("wait 90");
+            Assert.Equal(EngineState.Off, myCar.sub.engine.state);
+            myCar.tank.fuel.level = 0;
+            Assert.Contains("The Fuel Tank is empty !", g.run("key E", "wait 5"));
+            Assert.Equal(EngineState.Off, myCar.sub.engine.state);
+        }
+
+        [Fact]
+        public void Job10AccelerateBrakeAndReverse()
+        {
+            Game g = Game.started();
+            g.run("key E", "wait 60");
+            Vector3 at = myCar.transform.position;
+            g.run("hold UpArrow 40");
+            float fast = myCar.motion.fore.speed;
+            Assert.True(fast > 1f);
+            Assert.True(Vector3.Distance(at, myCar.transform.position) > 1f);
+            g.run("hold DownArrow 10");
+            Assert.True(myCar.motion.fore.speed < fast);
+            g.run("hold DownArrow 80");
+            Assert.True(myCar.motion.fore.speed < 0f);
+        }
+
+        [Fact]
+        public void Job11SteeringTurnsTheHeadingAndFrontWheels()
+        {
+            Game g = Game.started();
+            g.run("key E", "wait 60", "hold UpArrow 20");
+            float heading = myCar.transform.eulerAngles.y;
+            g.run("hold LeftArrow 20");
+            Assert.True(myCar.motion.turn.speed < 0f);
+            Assert.NotEqual(0f, myCar.wheels.turn[0].transform.localEulerAngles.y);
+            Assert.True(Mathf.Abs(heading - myCar.transform.eulerAngles.y) > 5f);
+        }
+
+        [Fact]
+        public void Job16SwitchCarTakesTheNextCar()
+        {
+            Game g = Game.started();
+            string seen = g.run("key N", "wait 5");
+            Assert.Contains("Selected Car: City Bus", seen);
+            Assert.Equal(CarType.Bus, myCar.type);
+            Assert.True(myCar.taken);
+            Assert.False(CarMaster.getCarCon(0).taken);
+        }
+
+        [Fact]
+        public void Job33HudNeedlesAndTextsFollowTheCar()
+        {
+            Game g = Game.started();
+            GuiControl gui = GuiControl.o;
+            float fuel = gui.fuelometer.needle.transform.localEulerAngles.z;
+            float tacho = gui.tachometer.needle.transform.localEulerAngles.z;
+            string seen = g.run("key E", "wait 60", "hold UpArrow 60");
+            Assert.NotEqual(tacho, gui.tachometer.needle.transform.localEulerAngles.z);
+            Assert.NotEqual(fuel, gui.fuelometer.needle.transform.localEulerAngles.z);
+            Assert.Contains("Fps: ", g.output.ToString());
+            Assert.Contains("value: 1000", g.output.ToString());
+        }
+    }
+}
