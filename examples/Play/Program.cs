@@ -1,10 +1,11 @@
 // The host example: does the engine's part for TCar. It builds the scene (Scene.cs), starts
 // GameControl, steps the frames and feeds the keys and taps of a script file or of stdin:
-//   key K | hold K N | tap PATH | wait N | show PATH | quit
+//   key K | hold K N | tap PATH | tap screen | press PATH N [DX DY] | drag PATH PATH | wait N | show PATH | quit
 // It prints what a player sees and hears: on-screen texts as they appear or change, sounds as
 // they start, and the Debug lines.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -64,6 +65,12 @@ namespace TCar.Play
                     string[] kn = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     hold(kn[0], int.Parse(kn[1])); break;
                 case "tap": tap(arg); break;
+                case "press":
+                    string[] pa = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    tap(pa[0], int.Parse(pa[1]), pa.Length > 3 ? float.Parse(pa[2], CultureInfo.InvariantCulture) : 0, pa.Length > 3 ? float.Parse(pa[3], CultureInfo.InvariantCulture) : 0); break;
+                case "drag":
+                    string[] dg = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    drag(dg[0], dg[1]); break;
                 case "wait": step(int.Parse(arg)); break;
                 case "show": show(arg); break;
                 case "quit": return false;
@@ -89,14 +96,53 @@ namespace TCar.Play
             Engine.setKey(k, false);
         }
 
-        void tap(string path)
+        // mouse down on the first object, moved over 10 frames, up on the second ("screen": a corner of the
+        // screen); the second is found after the press, which may show it
+        void drag(string from, string to)
         {
+            Vector3? a = point(from), b = null;
+            if (a != null)
+            {
+                Engine.setMouse(a.Value, true);
+                step(1);
+                b = point(to);
+            }
+            if (b == null) { Engine.setMouse(a ?? Vector3.zero, false); step(1); output.WriteLine("drag: " + (a == null ? from : to) + " is not on screen"); return; }
+            for (int i = 1; i <= 10; i++)
+            {
+                Engine.setMouse(Vector3.Lerp(a.Value, b.Value, i / 10f), true);
+                step(1);
+            }
+            Engine.setMouse(b.Value, false);
+            step(1);
+        }
+
+        Vector3? point(string path)
+        {
+            if (path == "screen") return new Vector3(2, 2, 0);
             GameObject go = find(path);
             Camera cam = go == null ? null : cameraFor(go);
-            if (cam == null) { output.WriteLine("tap: " + path + " is not on screen"); return; }
+            if (cam == null) return null;
             Vector3 p = cam.WorldToScreenPoint(go.transform.position);
-            Engine.setMouse(new Vector3(p.x, p.y, 0), true);
-            step(1);
+            return new Vector3(p.x, p.y, 0);
+        }
+
+        // tap PATH, or "tap screen" (a corner without buttons); press PATH N [DX DY]: pressed on the object
+        // for 2 frames, then dragged by DX DY (world units) and held there N frames
+        void tap(string path, int frames = 1, float dx = 0, float dy = 0)
+        {
+            Vector3? a = point(path);
+            if (a == null) { output.WriteLine("tap: " + path + " is not on screen"); return; }
+            Vector3 p = a.Value;
+            Engine.setMouse(p, true);
+            step(frames > 1 ? 2 : 1);
+            if (frames > 1)
+            {
+                GameObject go = find(path);
+                p = cameraFor(go).WorldToScreenPoint(go.transform.position + new Vector3(dx, dy, 0));
+                Engine.setMouse(new Vector3(p.x, p.y, 0), true);
+                step(frames);
+            }
             Engine.setMouse(new Vector3(p.x, p.y, 0), false);
             step(1);
         }

@@ -3,6 +3,7 @@
 // serialized fields are wired, then the roots are activated so that every Awake runs after its fields are set.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using TCar;
 using TCar.Menu;
 using UnityEngine;
@@ -169,13 +170,13 @@ namespace TCar.Play
                 at(p, 0, -0.06f, 30 + i * 10);
             }
 
-            // bus stations and a gas station, away from the cars
+            // bus stations on the door side (+x) of the Bus's straight lane (x = 8), and a gas station
             for (int i = 0; i < 2; i++)
             {
                 string p = "SceneStatic/BusStations/BusStop" + i;
                 add<BusStationControl>(p);
                 box(p, null, null, new Vector3(4, 2, 4)).isTrigger = true;
-                at(p, 6, 1, 20 + i * 30);
+                at(p, 10.5f, 1, 20 + i * 30);
             }
             string g = "SceneStatic/GasStations/GasStation0";
             add<GasStationControl>(g);
@@ -197,16 +198,16 @@ namespace TCar.Play
                 at(p, 30, 0, 100);
             }
 
-            // the crowd: two guys near the first bus stop
+            // the crowd: two guys near the first bus stop, their pivot at the hips (rig joints)
             add<CrowdControl>("Crowd");
             for (int i = 0; i < 2; i++)
             {
                 string p = "Crowd/Guy" + i;
-                at(p, 9, 0, 18 + i * 2);
+                at(p, 13.5f, 0.9f, 21 + i * 2);
                 GuyControl guy = add<GuyControl>(p);
                 guy.id = i;
                 add<Rigidbody>(p).isKinematic = true;
-                box(p, null, "Guy", new Vector3(0.4f, 1.6f, 0.4f)).center = new Vector3(0, 0.8f, 0);
+                box(p, null, "Guy", new Vector3(0.4f, 1.6f, 0.4f));
                 foreach (string part in new[] { "Neck0/Head0", "Arm1/Arm11", "Arm2/Arm22", "Leg1/Leg11", "Leg2/Leg22" }) mesh(p + "/" + part);
             }
 
@@ -280,6 +281,8 @@ namespace TCar.Play
                 ic.abouts = new[] { "", "" };
                 ic.sprite = new Sprite();
             }
+            stock(persons[0].store, ItemType.MagicLamp, ItemConcern.Wished);   // Mick's wish and his own hat
+            stock(persons[0].store, ItemType.WesternHat, ItemConcern.Owned);
             foreach (MissionType t in Enum.GetValues(typeof(MissionType)))
             {
                 MissionControl mc = add<MissionControl>("GameCon/Missions/" + t);
@@ -309,6 +312,17 @@ namespace TCar.Play
             info("SceneStatic/ObjectSpool/Tree00", "Tree", ObjectClass.Houses, ObjectType.LeafTree, null, 2, new Vector3(4, 0, 5));
         }
 
+        // a store entry as the serializer makes it (no constructor run), its item control set directly (SCENE.md 1.3)
+        static void stock(StoreControl s, ItemType t, ItemConcern concern, int amount = 1)
+        {
+            StoreItem si = (StoreItem)RuntimeHelpers.GetUninitializedObject(typeof(StoreItem));
+            si.icon = at("GameCon/Items/" + t).GetComponent<ItemControl>();
+            si.amount = amount;
+            si.concern = concern;
+            si.about = new string[0];
+            s.items.Add(si);
+        }
+
         static ObjectInfo info(string path, string label, ObjectClass oc, ObjectType ot, ObjectControl ocon, float radius, Vector3 heights)
         {
             ObjectInfo oi = add<ObjectInfo>(path);
@@ -330,6 +344,9 @@ namespace TCar.Play
             GameObject cgo = at("CarsCon");
             CarsControl cs = cgo.AddComponent<CarsControl>();
             CarSteering st = cgo.AddComponent<CarSteering>();
+            // touch sliders: a slide box centres under the finger, follows a drag beyond its rim, goes home on release
+            st.device = SteerDevice.Sliders;
+            st.slides.centerBoxes = st.slides.dragBoxes = st.slides.resetBoxes = true;
             cs.mapper = cgo.AddComponent<RoadMapper>();
             cs.mainCamera = mainCam;
             cs.guiCamera = guiCam;
@@ -407,7 +424,7 @@ namespace TCar.Play
             cc.type = bus ? CarType.Bus : CarType.Mini;
             cc.stats.fuelCapacity = bus ? 80 : 40;
             cc.stats.fuelNow = bus ? 60 : 30;
-            cc.stats.fuelConsumption = bus ? 0.4f : 0.2f;
+            cc.stats.fuelConsumption = bus ? 0.1f : 0.2f;   // the bus's tank lasts a trip of stops
             cc.stats.healthGear = cc.stats.healthBody = 100;
             cc.motion.fore.limit = bus ? new Vector2(-2, 8) : new Vector2(-3, 12);
             cc.motion.turn.limit = new Vector2(-60, 60);
@@ -421,6 +438,7 @@ namespace TCar.Play
             cc.store.payload = bus ? 200 : 60;
             cc.store.loadSlots = bus ? 10 : 5;
             cc.store.missionSlots = 3;
+            if (!bus) stock(cc.store, ItemType.GoldStone, ItemConcern.Owned, 2);   // cargo to unload
             cc.screenName = bus ? "City Bus" : "Mini";
             cc.screenColors = new[] { Color.white, new Color(1, 0.92f, 0.016f), Color.red };
             cc.about = new[] { bus ? "Takes the town's people" : "Small and quick", "from stop to stop." };
@@ -445,7 +463,7 @@ namespace TCar.Play
                 at(c + "/Doors/Piv1", size.x / 2, 0, 1);
                 at(c + "/Doors/Piv2", size.x / 2, 0, -1);
                 string d = r + "/DoorTrigger";
-                at(d, size.x / 2 + 0.6f, 0.5f, 0);
+                at(d, size.x / 2 + 0.8f, 0.9f, 0);   // a guy's hip height: he leaves the bus here
                 box(d, "Ignore Raycast", null, new Vector3(1, 1, 3)).isTrigger = true;
                 bc.doorTrigger = add<BusDoorTrigger>(d);
                 bc.doorTrigger.sphere = at(d + "/Sphere", 0.3f, 0, 0);
@@ -523,8 +541,11 @@ namespace TCar.Play
             gc.icons.ghand.sym = sprite(h + "/GHand");
             gc.icons.gclear.go = at(h + "/GClear");
             add<GismoInfo>(h + "/GClear").gtype = GismoType.Clear;
-            gc.icons.gkeep.go = at(h + "/GKeep");
+            at(h + "/GClear").GetComponent<GismoInfo>().id = -1;   // no marker's id
+            gc.icons.gkeep.go = at(h + "/GKeep", 2, -4.3f, 0);   // the hand's home: dropped there, the target is kept
             add<GismoInfo>(h + "/GKeep").gtype = GismoType.Keep;
+            at(h + "/GKeep").GetComponent<GismoInfo>().id = -1;
+            box(h + "/GKeep", "Gismo", null, new Vector3(1, 1, 0.1f));
             gc.icons.center.go = at(h + "/Center");
 
             // borders, gauges, hearts, score, frames
@@ -645,19 +666,21 @@ namespace TCar.Play
             // chat bubbles
             GuiChatroom cr = at("GamePage").GetComponent<GuiChatroom>();
             string b = d + "/Bubbles/";
-            cr.bubbleSpeaker = at(b + "Speaker");
+            cr.bubbleSpeaker = at(b + "Speaker", 0, 2, 0);   // speaker above, options right, answer left, browser below
             liners(b + "Speaker/Lines", 5);
             sprite(b + "Speaker/Head/Symbol");
             sprite(b + "Speaker/Head/Symbol/shadow");
             area(b + "Speaker/Area9", ButtonType.BubbleSpeakerArea, 9);
-            cr.bubbleBrowser = at(b + "Browser");
-            bubbleButton(b + "Browser/Left", ButtonType.BubbleBrowserPrev, 0);
-            bubbleButton(b + "Browser/Right", ButtonType.BubbleBrowserNext, 0);
-            bubbleButton(b + "Browser/End", ButtonType.BubbleBrowserExit, 0);
-            cr.bubbleOptions = at(b + "Options");
+            cr.bubbleBrowser = at(b + "Browser", 0, -3.6f, 0);
+            bubbleButton(b + "Browser/Left", ButtonType.BubbleBrowserPrev, 0, "<");
+            bubbleButton(b + "Browser/Right", ButtonType.BubbleBrowserNext, 0, ">");
+            bubbleButton(b + "Browser/End", ButtonType.BubbleBrowserExit, 0, "End");
+            at(b + "Browser/Left", -3, 0, 0);
+            at(b + "Browser/Right", 3, 0, 0);
+            cr.bubbleOptions = at(b + "Options", 4, -0.5f, 0);
             for (int i = 0; i < 4; i++) bubbleButton(b + "Options/Buttons/B" + i, ButtonType.BubbleOptionsAnswer, i);
             area(b + "Options/Area9", ButtonType.None, 9);
-            cr.bubbleAnswer = at(b + "Answer");
+            cr.bubbleAnswer = at(b + "Answer", -4, -0.5f, 0);
             liner(b + "Answer/Line/l1");
             area(b + "Answer/Area6", ButtonType.None, 6);
             return gd;
@@ -720,7 +743,7 @@ namespace TCar.Play
                 button(bs + names[i], tag, types[i]);
                 text(bs + names[i] + "/Text", names[i]);
                 patches(bs + names[i], "P1", "P2", "P3", "P7", "P8", "P9");
-                at(bs + names[i], i * 2 - 2, -2.5f, 0);
+                at(bs + names[i], new[] { -2f, 2f, 0f }[i], -2.5f, 0);   // Left and Right keep their x, Action is centred
             }
             if (cross)
             {
@@ -731,11 +754,11 @@ namespace TCar.Play
             }
         }
 
-        static void bubbleButton(string path, ButtonType type, int id)
+        static void bubbleButton(string path, ButtonType type, int id, string caption = "")
         {
             add<CapsuleCollider>(path).direction = 0;
             button(path, "ButtonBubbles", type, id);
-            text(path + "/Text");
+            text(path + "/Text", caption);
             foreach (string p in new[] { "p1", "p2", "p3", "p7", "p8", "p9" }) sprite(path + "/" + p);
         }
 
@@ -862,7 +885,7 @@ namespace TCar.Play
                 off(p);
                 GoodControl g = add<GoodControl>(p);
                 g.type = t;
-                g.label = t == GoodType.None ? "" : t.ToString().Substring(4);
+                g.label = t == GoodType.None ? "" : t.ToString().Substring(t >= GoodType.GemDiamond ? 3 : 4);   // "Gold", "Diamond"
                 g.group = t >= GoodType.GemDiamond ? GoodGroup.Gems : GoodGroup.Items;
                 if (t > GoodType.None && t < GoodType.GemDiamond) g.item = at("GameCon/Items/" + (ItemType)(int)t).GetComponent<ItemControl>();
                 g.vars.arot1 = 90;

@@ -62,12 +62,13 @@ public static class MenuCon {
         if (direction < 0) pointerUp = true;
     }
 
-    // the menu is hidden and the game goes on
+    // the menu is hidden and the game goes on, with the HUD's upper row (pause, header) slid in
     static void leave() {
         actions.leave = false;
         browser.callPage(null);
         GameCon.changeMenuMode(-1);
         GameCon.changePauseMode(-1);
+        GameControl.o.guiCon.changeMask(0, 1, 0);
     }
 }
 }

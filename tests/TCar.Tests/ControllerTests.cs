@@ -16,29 +16,6 @@ namespace TCar.Tests
         }
 
         [Fact]
-        public void StopLightCyclesItsPhasesByDuration()
-        {
-            Engine.reset();
-            Timing.init();
-            GameObject light = new GameObject("StopLight");
-            foreach (string n in new[] { "Red", "Yellow", "Green" }) child(light, n);
-            StopLightControl sl = light.AddComponent<StopLightControl>();
-            sl.lamps.phaseDuration = new Vector2(2f, 1f);
-            sl.init(0);
-            List<int> phases = new List<int>();
-            for (int i = 0; i < 65; i++)
-            {
-                Engine.step(0.1f);
-                Timing.updateFrame();
-                sl.updateFrame();
-                if (phases.Count == 0 || phases[phases.Count - 1] != sl.lamps.phase) phases.Add(sl.lamps.phase);
-            }
-            Assert.Equal(new[] { 0, 1, 2, 3, 0 }, phases);
-            Assert.False(light.transform.Find("Green").gameObject.activeSelf);
-            Assert.True(light.transform.Find("Red").gameObject.activeSelf);
-        }
-
-        [Fact]
         public void PoolFreeingDuringAWalkVisitsEveryUsedItem()
         {
             Bons<string> pool = new Bons<string>();

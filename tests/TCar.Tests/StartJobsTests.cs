@@ -61,7 +61,7 @@ namespace TCar.Tests
             Vector3 at = myCar.transform.position;
             g.run("wait 20");
             Assert.True(Vector3.Distance(at, myCar.transform.position) < 0.01f);
-            Assert.Contains("Header: Game Running >>", g.run("key P", "hold UpArrow 20"));
+            Assert.Contains("Header: Game Running >>", g.run("tap GamePage/Hud/IconP", "hold UpArrow 20"));
             Assert.True(Vector3.Distance(at, myCar.transform.position) > 0.5f);
         }
 

@@ -176,7 +176,7 @@ public class GuyControl : MonoBehaviour
 					gameObject.transform.position = gbus.transform.position;
 					gameObject.transform.rotation = gbus.transform.rotation;
 					gameObject.SetActive( true );
-					move.setState( GuyMoveState.Walking );
+					move.setState( GuyMoveState.Starting );
 					trip.phaseStart();
 
 					bus.guys.transferGuy( null );

@@ -557,7 +557,7 @@ namespace TCar
             index = o.index;
             index0 = o.index0;
             change = o.change;
-            myCar = CarMaster.getGameCar(o.index);
+            take(0);
         }
         public void take(int delta) {
             updateIndex(delta);

@@ -265,7 +265,8 @@ namespace TCar
 		{
 			int actionSum = bloomHome.action + bloomCar.action
 				+ panelAbout.action
-				+ panelStats.action + panelInfo.action + panelInventory.action;
+				+ panelStats.action + panelInfo.action + panelInventory.action
+				+ bloomResids.action + bloomPerson.action + panelProtect.action + panelMaintain.action + panelMissions.action;
 
 			return actionSum == 0;
 		}
