@@ -156,19 +156,15 @@ namespace TCar.Play
         {
             box("SceneStatic/Ground", "Ground", null, new Vector3(120, 1, 240));
             at("SceneStatic/Ground", 0, -0.5f, 60);
-            // straight roads along z and one crossing
-            for (int i = 0; i < 4; i++)
-            {
-                string p = "SceneStatic/Roads/RoadS0" + i;
-                box(p, "Street", null, new Vector3(4, 0.1f, 10));
-                at(p, 0, -0.06f, i * 10 - 10);   // just under the ground's top: the wheels roll on the ground
-            }
-            for (int i = 0; i < 2; i++)
-            {
-                string p = "SceneStatic/Roads/RoadD0" + i;
-                box(p, "Street", null, new Vector3(4, 0.1f, 4));
-                at(p, 0, -0.06f, 30 + i * 10);
-            }
+            // the roads, in pieces of 5 m (a piece's forward is its direction): a ring round x in [-25, 25], z in [-15, 65]
+            // with the road along z at x = 0 as its middle bar. The goal arrow takes the piece nearest a point 5 m ahead
+            // of the car, or 1.25 m left or right of it for a turn, among the roads mapped to that point's 10 m cell: the
+            // corners and the middles of the two T-crossings are left open, so there the nearest piece ahead or on the
+            // turning side lies on the next road, and the ring's sides run along cell middles, where both are mapped.
+            for (int z = -10; z <= 60; z += 5)
+                for (int x = -25; x <= 25; x += 25) road("RoadS", x, z, 0);
+            for (int x = -20; x <= 20; x += 5)
+                if (x != 0) { road("RoadD", x, -15, 90); road("RoadD", x, 65, 90); }
 
             // bus stations on the door side (+x) of the Bus's straight lane (x = 8), and a gas station
             for (int i = 0; i < 2; i++)
@@ -336,6 +332,13 @@ namespace TCar.Play
             oi.ocolor1 = Color.white;
             oi.ocolor2 = new Color(1, 0.92f, 0.016f);
             return oi;
+        }
+
+        static void road(string name, int x, int z, float yaw)
+        {
+            string p = "SceneStatic/Roads/" + name + x + "_" + z;
+            box(p, "Street", null, new Vector3(4, 0.1f, 5));
+            at(p, x, -0.06f, z).transform.rotation = Quaternion.Euler(0, yaw, 0);   // just under the ground's top: the wheels roll on the ground
         }
 
         // the cars (Mini, Bus), CarsControl with its steering, mapper, goal arrow

@@ -145,17 +145,23 @@ namespace TCar.Tests
             Assert.Same(head.materialOff, head.renderRight.sharedMaterial);
         }
 
+        // from a standstill at the start; the seed makes the car's own pick at the T-crossing (z = 65) a Left
         [Fact]
         public void Job15AutoCruiseFollowsTheRoad()
         {
             Game g = Game.started();
-            g.run("key E", "wait 60", "hold UpArrow 20");
+            Random.InitState(2);
+            g.run("key E", "wait 60");
             Assert.Contains("Auto Drive: On", g.run("key A"));
-            g.run("wait 60");
+            g.run("wait 75");
             Vector3 at = myCar.transform.position;
             Assert.True(at.z > 20 && Mathf.Abs(at.x) < 1.5f);              // along the roads at x = 0, no key held
             Assert.True(myCar.goal.arrow.transform.position.z > at.z);     // the goal arrow leads on the next road
-            Assert.StartsWith("Road", myCar.goal.roads.now.name);
+            Assert.StartsWith("RoadS", myCar.goal.roads.now.name);
+            g.run("wait 150");
+            Assert.Equal(CarDirections.Left, myCar.driving.direction.favored);
+            Assert.StartsWith("RoadD", myCar.goal.roads.now.name);           // turned left onto the crossing road along x
+            Assert.True(myCar.transform.position.x < -5 && myCar.transform.position.z > 60);
             Assert.Contains("Auto Drive: Off", g.run("key A"));
         }
 

@@ -148,6 +148,8 @@ namespace TCar.Tests
             string seen = g.run("key E", "wait 60", "hold UpArrow 60");
             Assert.NotEqual(tacho, gui.tachometer.needle.transform.localEulerAngles.z);
             Assert.NotEqual(fuel, gui.fuelometer.needle.transform.localEulerAngles.z);
+            Assert.True(gui.sprites.ringE.enabled & gui.sprites.ringUp.enabled);     // key icons light up
+            Assert.False(gui.sprites.ringL.enabled);
             Assert.Contains("Fps: ", g.output.ToString());
             Assert.Contains("value: 1000", g.output.ToString());
         }
