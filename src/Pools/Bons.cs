@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TCar.Save;
 using UnityEngine;
 
 namespace TCar
@@ -49,29 +48,15 @@ namespace TCar
         }
     }
 
-    // the body of a coin or good and its turning child
+    // the body of a coin or good (as BodyKinetics for cars) and its turning child
     [System.Serializable]
-    public class BonKinetics
+    public class BonKinetics : BodyKinetics
     {
-        public Transform tm;
-        public Rigidbody rb;
         public Transform child;
 
         public void init(GameObject root, GameObject child) {
-            tm = root.transform;
-            rb = root.GetComponent<Rigidbody>();
+            init(root);
             this.child = child.transform;
-        }
-        public void import(SaveBodyKinex o) {
-            tm.position = o.tm.position;
-            tm.rotation = o.tm.rotation;
-            tm.localScale = o.tm.locScale;
-
-            rb.drag = o.rb.drag;
-            rb.angularDrag = o.rb.dragA;
-            rb.velocity = o.rb.velocity;
-            rb.angularVelocity = o.rb.velocityA;
-            rb.centerOfMass = o.rb.centerMass;
         }
     }
 }

@@ -38,7 +38,7 @@ namespace TCar.Save {
             state = o.state;
             activate = o.gob.activeSelf ? 1 : -1;
             vars.export( o.vars );
-            kinex.export( o.gob.transform, o.gob.GetComponent<Rigidbody>() );
+            kinex.export( o.kinex );
         }
     }
 
@@ -101,7 +101,7 @@ namespace TCar.Save {
             state = o.state;
             activate = o.gob.activeSelf ? 1 : -1;
             vars.export( o.vars );
-            kinex.export( o.gob.transform, o.gob.GetComponent<Rigidbody>() );
+            kinex.export( o.kinex );
         }
     }
 

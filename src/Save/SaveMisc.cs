@@ -42,11 +42,8 @@ namespace TCar.Save {
         public Body rb = new Body();
 
         public void export( BodyKinetics o ) {
-            export( o.tm, o.rb );
-        }
-
-        public void export( Transform t, Rigidbody r ) {
-            tm.export( t );
+            Rigidbody r = o.rb;
+            tm.export( o.tm );
             rb.centerMass = r.centerOfMass;
             rb.drag = r.drag;
             rb.dragA = r.angularDrag;
