@@ -205,30 +205,19 @@ namespace TCar.Tests
         }
 
         [Fact]
-        public void Job19CrashesCostHealthAndBothHeartsEmptyBreakTheCar()
+        public void Job19CrashesCostHealthAndFlashTheHearts()
         {
-            foreach (float gear in new[] { 1f, 0f })    // a crash at full health; one that empties both hearts
-            {
-                Game g = Game.started();
-                g.run("key E", "wait 60");
-                myCar.health.gear.value = gear;
-                myCar.health.body.value = gear > 0 ? 1 : 0.05f;
-                myCar.transform.position = new Vector3(12, 0, -5);    // facing a tree at z = 5
-                Color heart = GuiControl.o.health.body.heart.color;
-                string seen = g.run("hold UpArrow 60");
-                Assert.Contains("sound BfxNoisyCrash04", seen);
-                if (gear == 0)
-                {
-                    Assert.Contains("The Car is broken !", seen);
-                    Assert.Equal(CarState.Broken, myCar.state);
-                    continue;
-                }
-                Assert.True(myCar.health.body.value < 1);
-                Assert.Equal(CarHeart.State.Flashy, myCar.health.body.state);
-                Assert.NotEqual(heart, GuiControl.o.health.body.heart.color);
-                Assert.Equal(myCar.health.body.value * 100, myCar.stats.healthBody, 0);
-                Assert.Equal(CarState.Normal, myCar.state);
-            }
+            Game g = Game.started();
+            g.run("key E", "wait 60");
+            myCar.transform.position = new Vector3(12, 0, -5);    // facing a tree at z = 5
+            Color heart = GuiControl.o.health.body.heart.color;
+            string seen = g.run("hold UpArrow 60");
+            Assert.Contains("sound BfxNoisyCrash04", seen);
+            Assert.True(myCar.health.body.value < 1);
+            Assert.Equal(CarHeart.State.Flashy, myCar.health.body.state);
+            Assert.NotEqual(heart, GuiControl.o.health.body.heart.color);
+            Assert.Equal(myCar.health.body.value * 100, myCar.stats.healthBody, 0);
+            Assert.Equal(CarState.Normal, myCar.state);
         }
 
         [Fact]

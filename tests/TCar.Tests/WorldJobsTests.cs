@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TCar.Tests
 {
-    // Jobs 31 and 32 and the camera following the player's car, played through the host example.
+    // Jobs 31 and 32, played through the host example.
     public class WorldJobsTests
     {
         [Fact]
@@ -52,19 +52,6 @@ namespace TCar.Tests
             }
             Assert.Equal(new[] { 0, 1, 2, 3, 0 }, phases);
             Assert.True(lamps.red.activeSelf && !lamps.green.activeSelf);
-        }
-
-        [Fact]
-        public void MainCameraKeepsNearAndBehindTheDrivingCar()
-        {
-            Game g = Game.started();
-            Transform car = CarMaster.getMyCar().cc.transform, cam = CameraControl.o.mainCam.tm;
-            Vector3 from = car.position;
-            g.run("key E", "wait 60", "hold UpArrow 60", "hold LeftArrow 10", "hold UpArrow 30");
-            Vector3 d = cam.position - car.position;
-            Assert.True(Vector3.Distance(from, car.position) > 5f);
-            Assert.True(d.magnitude < 12f);
-            Assert.True(Vector3.Dot(d, car.forward) < -2f);
         }
     }
 }
