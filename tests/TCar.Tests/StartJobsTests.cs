@@ -24,7 +24,7 @@ namespace TCar.Tests
         }
 
         [Fact]
-        public void Job2NewGameFromTheMenuLeavesItIntoARunningGame()
+        public void Job2NewOrSavedGameFromTheMenuLeavesItIntoARunningGame()
         {
             Game g = Game.started();
             Assert.Contains("confirm0/b1/text: Start New Game", g.output.ToString());
@@ -32,6 +32,14 @@ namespace TCar.Tests
             Assert.Equal(Sim.State.isRunning, Sim.state);
             Assert.Null(MenuCon.browser.page);
             Assert.True(myCar.taken);
+
+            Vector3 at = myCar.transform.position;              // saved here, then driven away and left
+            g.run("key Escape", "wait 40", "tap Menu/pInGame/Buttons/save", "tap Menu/pConfirm/Buttons/confirm0", "tap screen", "wait 5", "tap Menu/pInGame/Buttons/cont", "wait 40");
+            g.run("key E", "wait 60", "hold UpArrow 40", "key Escape", "wait 40", "tap Menu/pInGame/Buttons/leave", "tap Menu/pConfirm/Buttons/confirm1", "wait 60");
+            Assert.True(Vector3.Distance(at, myCar.transform.position) > 5f);
+            g.run("tap Menu/pStart/Buttons/start", "wait 5", "tap Menu/pChoose/Buttons2/game1", "tap Menu/pConfirm/Buttons/confirm0", "wait 40");
+            Assert.True(Vector3.Distance(at, myCar.transform.position) < 0.01f);
+            Assert.Equal(Sim.State.isRunning, Sim.state);
         }
 
         [Fact]
