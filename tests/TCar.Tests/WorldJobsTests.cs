@@ -14,10 +14,9 @@ namespace TCar.Tests
             Game g = Game.started();
             BusControl bus = SceneControl.o.theBus;
             GuyControl[] guys = CrowdControl.o.guys;
-            g.run("key N", "wait 150");
+            g.run("key N", "key E", "wait 150");
             Assert.All(guys, x => Assert.Equal(GuyPhase.WaitForBus, x.phase));
-            bus.transform.position = new Vector3(8, 0, 20);     // stopped at BusStop0, doors closed
-            g.run("wait 60");
+            g.run("hold UpArrow 60", "wait 30", "hold UpArrow 20", "wait 60");     // driven to BusStop0, stopped, doors closed
             Assert.All(guys, x => Assert.Equal(GuyPhase.EnterBus, x.phase));
             string seen = g.run("key D", "wait 90");
             Assert.Contains("sound BusGuyEnters10", seen);
@@ -25,13 +24,13 @@ namespace TCar.Tests
             Assert.Equal(2, bus.guys.count);
             Assert.All(guys, x => Assert.False(x.gameObject.activeSelf));
 
-            g.run("key D", "wait 60");
-            bus.transform.position = new Vector3(8, 0, 50);     // at BusStop1
-            seen = g.run("wait 10", "key D", "wait 90");
+            g.run("key D", "wait 60", "hold UpArrow 100", "hold DownArrow 20", "wait 30");     // on to BusStop1
+            seen = g.run("key D", "wait 120");
             Assert.Contains("sound BusGuyLeaves10", seen);
             Assert.Contains("value: 1030", seen);
             Assert.Equal(0, bus.guys.count);
             Assert.All(guys, x => Assert.Equal(GuyPhase.LeaveBus, x.phase));
+            Assert.All(guys, x => Assert.True(Vector3.Distance(x.transform.position, bus.doorTrigger.transform.position) > 1.5f));     // walked away from the door
             seen = g.run("wait 360");                          // a new trip from the stop they left at: the open bus there
             Assert.All(guys, x => Assert.Equal(1, x.trip.bstop1.index));
             Assert.Contains("sound BusGuyEnters10", seen);
