@@ -160,6 +160,14 @@ namespace TCar.Tests
             Assert.False(gui.sprites.ringL.enabled);
             Assert.Contains("Fps: ", g.output.ToString());
             Assert.Contains("value: 1000", g.output.ToString());
+
+            Color body = gui.health.body.heart.color;
+            myCar.transform.position = new Vector3(12, 0, -5);    // facing a tree at z = 5: the crash hurts the body
+            g.run("hold UpArrow 60", "wait 60");
+            Assert.NotEqual(body, gui.health.body.heart.color);   // after flashing, the body heart keeps the colour of its lower level
+            myCar.health.gear.value = 0.5f;                       // worn wheels
+            g.run("wait 2");
+            Assert.NotSame(gui.health.gear.hearts[0], gui.health.gear.heart.sprite);    // a smaller gear heart
         }
     }
 }
