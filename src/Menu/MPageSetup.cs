@@ -5,75 +5,78 @@ using TCar.Save;
 namespace TCar.Menu {
 
 public class MPageSetup : MenuPage { // Setup
-    public MLabel lcap = new MLabel();
-    public MButton
-            bback = new MButton(),
-            bfore = new MButton(),
-            bgameA = new MButton(),
-            bgameB = new MButton(),
-            bsoundOn = new MButton(),
-            bsoundOff = new MButton(),
-            bgrafixA = new MButton(),
-            bgrafixB = new MButton();
-    public MGroup
-            ggame = new MGroup(),
-            gsound = new MGroup(),
-            ggrafix = new MGroup();
 
-    public void init() {
-        lcap.init(this, MPath.lSetupCap);
+public MLabel
+		lcap = new MLabel();
+public MButton
+		bback = new MButton(),
+		bfore = new MButton(),
+		bgameA = new MButton(),
+		bgameB = new MButton(),
+		bsoundOn = new MButton(),
+		bsoundOff = new MButton(),
+		bgrafixA = new MButton(),
+		bgrafixB = new MButton();
+public MGroup
+		ggame = new MGroup(),
+		gsound = new MGroup(),
+		ggrafix = new MGroup();
 
-        addButton(bback.init(this, 2, MButtonKind.Std, MPath.bSetupBack));
-        addButton(bfore.init(this, 1, MButtonKind.Std, MPath.bSetupFore));
-        addButton(bgameA.init(this, 1, MButtonKind.Std, MPath.bSetupGameA));
-        addButton(bgameB.init(this, 1, MButtonKind.Std, MPath.bSetupGameB));
-        addButton(bsoundOn.init(this, 1, MButtonKind.Std, MPath.bSetupSoundOn));
-        addButton(bsoundOff.init(this, 1, MButtonKind.Std, MPath.bSetupSoundOff));
-        addButton(bgrafixA.init(this, 1, MButtonKind.Std, MPath.bSetupGrafixA));
-        addButton(bgrafixB.init(this, 1, MButtonKind.Std, MPath.bSetupGrafixB));
+public void init () {
+	lcap.init (this, MPath.lSetupCap);
 
-        // value 1 is the first switch, 2 the second
-        ggame.init(MPath.gSetupGame, "Game", 1, "A", "B", bgameA, bgameB);
-        gsound.init(MPath.gSetupSound, "Sound", GameSetup.Audio.disabled ? 2 : 1, "On", "Off", bsoundOn, bsoundOff);
-        ggrafix.init(MPath.gSetupGrafix, "Graphics", GameSetup.Grafix.useShadowSprites ? 2 : 1, "Better", "Faster", bgrafixA, bgrafixB);
+	addButton (bback.init (this, 2, MButtonKind.Std, MPath.bSetupBack));
+	addButton (bfore.init (this, 1, MButtonKind.Std, MPath.bSetupFore));
+	addButton (bgameA.init (this, 1, MButtonKind.Std, MPath.bSetupGameA));
+	addButton (bgameB.init (this, 1, MButtonKind.Std, MPath.bSetupGameB));
+	addButton (bsoundOn.init (this, 1, MButtonKind.Std, MPath.bSetupSoundOn));
+	addButton (bsoundOff.init (this, 1, MButtonKind.Std, MPath.bSetupSoundOff));
+	addButton (bgrafixA.init (this, 1, MButtonKind.Std, MPath.bSetupGrafixA));
+	addButton (bgrafixB.init (this, 1, MButtonKind.Std, MPath.bSetupGrafixB));
 
-        adaptButtons();
-    }
+	// value 1 is the first switch, 2 the second
+	ggame.init (MPath.gSetupGame, "Game", 1, "A", "B", bgameA, bgameB);
+	gsound.init (MPath.gSetupSound, "Sound", GameSetup.Audio.disabled ? 2 : 1, "On", "Off", bsoundOn, bsoundOff);
+	ggrafix.init (MPath.gSetupGrafix, "Graphics", GameSetup.Grafix.useShadowSprites ? 2 : 1, "Better", "Faster", bgrafixA, bgrafixB);
 
-    public void process() {
-        if (actions > 0) {
-            autoActions();
+	adaptButtons();
+	}
 
-            if (bback.pressed()) browser.callPage(pBack);
-            // forward: on to start a game
-            if (bfore.released()) {
-                pages.pChoose.prepare(GameShow.Mode.Start);
-                browser.callPage(pages.pChoose, this);
-            }
+public void process () {
+	if (actions > 0) {
+		autoActions();
 
-            if (bgameA.released()) ggame.setValue(1); // no script reads a game variant
-            if (bgameB.released()) ggame.setValue(2);
+		if (bback.pressed()) browser.callPage (pBack);
+		// forward: on to start a game
+		if (bfore.released()) {
+			pages.pChoose.prepare (GameShow.Mode.Start);
+			browser.callPage (pages.pChoose, this);
+			}
 
-            if (bsoundOn.released()) setSound(false);
-            if (bsoundOff.released()) setSound(true);
+		if (bgameA.released()) ggame.setValue (1); // no script reads a game variant
+		if (bgameB.released()) ggame.setValue (2);
 
-            if (bgrafixA.released()) setGrafix(false);
-            if (bgrafixB.released()) setGrafix(true);
+		if (bsoundOn.released()) setSound (false);
+		if (bsoundOff.released()) setSound (true);
 
-            applyChanges();
-        }
-    }
+		if (bgrafixA.released()) setGrafix (false);
+		if (bgrafixB.released()) setGrafix (true);
 
-    void setSound(bool disabled) {
-        GameSetup.Audio.disabled = disabled;
-        gsound.setValue(disabled ? 2 : 1);
-    }
+		applyChanges();
+		}
+	}
 
-    // faster: shadow sprites instead of shadows, no ground decoration
-    void setGrafix(bool faster) {
-        GameSetup.Grafix.useShadowSprites = faster;
-        GameSetup.Grafix.useGroundDecoration = !faster;
-        ggrafix.setValue(faster ? 2 : 1);
-    }
+void setSound (bool disabled) {
+	GameSetup.Audio.disabled = disabled;
+	gsound.setValue (disabled ? 2 : 1);
+	}
+
+// faster: shadow sprites instead of shadows, no ground decoration
+void setGrafix (bool faster) {
+	GameSetup.Grafix.useShadowSprites = faster;
+	GameSetup.Grafix.useGroundDecoration = !faster;
+	ggrafix.setValue (faster ? 2 : 1);
+	}
+
 }
 }
