@@ -1,4 +1,4 @@
-// The scene, built in code as Unity would load it: the objects the scripts look up (../../../shared/SCENE.md),
+// The scene, built in code as Unity would load it: the objects the scripts look up,
 // with blank art (empty sprites, materials and meshes). Everything is made under inactive roots, the
 // serialized fields are wired, then the roots are activated so that every Awake runs after its fields are set.
 using System;
