@@ -52,12 +52,12 @@ namespace TCar
     public class StopLightControl : MonoBehaviour
     {
         public int index;
-        public float timestamp;         // Timing.ctime at the start of the phase
+        public float timestamp;         // seconds spent in the phase, the sum of Timing.dtime in updateFrame (not in a pause)
         public StopLamps lamps = new StopLamps();
 
         public void init(int index) {
             this.index = index;
-            timestamp = Timing.ctime;
+            timestamp = 0f;
             lamps.init(transform);
         }
         public void import(SaveStopLight o) {
@@ -66,8 +66,9 @@ namespace TCar
             lamps.import(o.lamps);
         }
         public void updateFrame() {
-            if (Timing.ctime >= timestamp + lamps.duration) {
-                timestamp = Timing.ctime;
+            timestamp += Timing.dtime;
+            if (timestamp >= lamps.duration) {
+                timestamp = 0f;
                 lamps.set((lamps.phase + 1) % 4);
             }
         }

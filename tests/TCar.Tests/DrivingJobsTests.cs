@@ -38,6 +38,9 @@ namespace TCar.Tests
             mini.store.itemAdd(ItemType.MagicLamp, -1);
             g.run("key N", "key E", "wait 60", "hold UpArrow 20");
             Assert.Contains("Your Game has been saved", g.run(save));
+            StopLightControl light = SceneControl.o.stopLights[0];
+            int phase = light.lamps.phase;
+            float inPhase = light.timestamp;
             Vector3 at = mini.transform.position, busAt = bus.transform.position, coinAt = CoinPool.o.coins.used.First.Value.transform.position;
             float fuel = mini.tank.fuel.level, score = Scoring.score.value;
             int coins = CoinPool.o.coins.used.Count, goods = GoodPool.o.goods.used.Count, items = mini.store.totalAmount();
@@ -64,6 +67,8 @@ namespace TCar.Tests
             Assert.Same(bus.transform, CameraControl.o.mainCam.target.tm);
             g.run("tap screen", "wait 40", "key E", "wait 60", "hold UpArrow 20");
             Assert.True(bus.transform.position.z > busAt.z + 1);
+            Assert.Equal(phase, light.lamps.phase);                     // the stop light goes on from the saved seconds in its phase
+            Assert.InRange(light.timestamp - inPhase, 3.9f, 4.2f);      // 121 frames of play since the load
         }
 
         [Fact]

@@ -43,14 +43,18 @@ namespace TCar.Tests
         {
             Game g = Game.started();
             StopLamps lamps = SceneControl.o.stopLights[0].lamps;
-            List<int> phases = new List<int> { lamps.phase };
-            for (int i = 0; i < 22; i++)
+            List<int> phases = new List<int> { lamps.phase }, at = new List<int> { 0 };
+            for (int f = 10; f <= 660; f += 10)
             {
-                g.run("wait 30");
-                if (lamps.phase != phases[phases.Count - 1]) phases.Add(lamps.phase);
+                g.run("wait 10");
+                if (f == 330) g.run("key P", "wait 300", "key P");     // a 10 s pause in the green
+                if (lamps.phase != phases[phases.Count - 1]) { phases.Add(lamps.phase); at.Add(f); }
                 if (lamps.phase == 2) Assert.True(lamps.green.activeSelf && !lamps.red.activeSelf && !lamps.yellow.activeSelf);
             }
             Assert.Equal(new[] { 0, 1, 2, 3, 0 }, phases);
+            Assert.InRange(at[2] - at[1], 60, 70);                  // 2 s, 8 s, 2 s of play (frames of 1/30 s)
+            Assert.InRange(at[3] - at[2], 240, 250);
+            Assert.InRange(at[4] - at[3], 60, 70);
             Assert.True(lamps.red.activeSelf && !lamps.green.activeSelf);
         }
 
