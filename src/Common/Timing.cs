@@ -27,7 +27,7 @@ namespace TCar
 
         public static float getTime()
         {
-            return ctime;
+            return Time.unscaledTime;
         }
 
         public static float getDeltaTime()

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using TCar;
 using TCar.Menu;
 using UnityEngine;
@@ -152,6 +153,9 @@ namespace TCar.Tests
             Assert.False(gui.sprites.ringL.enabled);
             Assert.Contains("Fps: ", g.output.ToString());
             Assert.Contains("value: 1000", g.output.ToString());
+            seen = g.run("key Alpha4", "wait 600");                  // the self-destruct's slow motion: FPS on the unscaled clock
+            Assert.Contains("PowerBoom", seen);
+            Assert.All(Regex.Matches(seen, @"Fps: (\d+)"), m => Assert.InRange(int.Parse(m.Groups[1].Value), 28, 32));
         }
     }
 }
