@@ -49,6 +49,7 @@ namespace TCar.Play
             Engine.setScreen(800, 480);
             Engine.setDataPath(dataPath);
             Engine.played = a => output.WriteLine("sound " + a.name);
+            Engine.logged = output.WriteLine;
             Scene.build();
             step(1);
         }

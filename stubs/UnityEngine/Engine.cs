@@ -19,6 +19,7 @@ namespace UnityEngine
         public static bool quit;                        // set by Application.Quit()
         public static bool touchSupported;
         public static Action<AudioSource> played;       // called by AudioSource.Play()
+        public static Action<string> logged;            // called with each Debug line (the Console when none)
 
         // One frame.
         public static void step(float dt)
@@ -105,7 +106,21 @@ namespace UnityEngine
                         x => x.Name == message && takes(x.GetParameters(), arg));
                 methods[(type, message)] = m;
             }
-            m?.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null);
+            // as the engine: an exception thrown by the message is logged, and the next script and frame go on
+            try
+            {
+                m?.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+            }
+        }
+
+        internal static void log(string line)
+        {
+            if (logged != null) logged(line);
+            else Console.Out.WriteLine(line);
         }
 
         static bool takes(ParameterInfo[] ps, object arg) =>

@@ -53,9 +53,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.Out.WriteLine("Debug: " + message);
-        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
+        public static void Log(object message) => Engine.log("Debug: " + message);
+        public static void LogWarning(object message) => Engine.log("Warning: " + message);
+        public static void LogError(object message) => Engine.log("Error: " + message);
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -1,5 +1,7 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using TCar.Play;
+using Xunit;
 
 namespace TCar.Tests
 {
@@ -15,11 +17,13 @@ namespace TCar.Tests
             player = new Player(output, data);
         }
 
-        // runs the commands; returns what they printed
+        // runs the commands; returns what they printed; fails once a script has thrown (the engine logs it and goes on)
         public string run(params string[] commands)
         {
             int from = output.GetStringBuilder().Length;
             foreach (string c in commands) player.command(c);
+            Match thrown = Regex.Match(output.ToString(), @"^Error: [\w.`]+Exception\b.*", RegexOptions.Multiline);
+            if (thrown.Success) Assert.Fail("a script threw: " + thrown.Value);
             return output.ToString().Substring(from);
         }
 
