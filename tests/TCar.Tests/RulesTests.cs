@@ -114,7 +114,7 @@ namespace TCar.Tests
             Time.timeScale = 0.5f;
             frame(0.1f);
             Assert.Equal(0.05f, Timing.dtime, 4);
-            Assert.Equal(0.15f, Timing.getTime(), 4);
+            Assert.Equal(0.15f, Timing.ctime, 4);
             Time.timeScale = 1f;
         }
 
