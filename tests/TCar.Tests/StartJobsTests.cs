@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using TCar;
 using TCar.Menu;
 using UnityEngine;
@@ -168,6 +169,9 @@ namespace TCar.Tests
             myCar.health.gear.value = 0.5f;                       // worn wheels
             g.run("wait 2");
             Assert.NotSame(gui.health.gear.hearts[0], gui.health.gear.heart.sprite);    // a smaller gear heart
+            seen = g.run("key Alpha4", "wait 600");                  // the self-destruct's slow motion: FPS on the unscaled clock
+            Assert.Contains("PowerBoom", seen);
+            Assert.All(Regex.Matches(seen, @"Fps: (\d+)"), m => Assert.InRange(int.Parse(m.Groups[1].Value), 28, 32));
         }
     }
 }
