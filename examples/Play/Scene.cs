@@ -364,7 +364,7 @@ namespace TCar.Play
             for (int s = 1; s <= 2; s++)
             {
                 string p = "GamePage/Controls/SteerSlides/Slide" + s;
-                at(p, s == 1 ? -6.5f : 6.5f, -3, 1);
+                at(p, s == 1 ? -6.5f : 5.5f, -3.2f, 1);   // Slide2 clear of the right column and the rose
                 box(p, "Gui", s == 1 ? "SteerBoxH" : "SteerBoxV", new Vector3(2.4f, 2.4f, 0.1f));
                 sprite(p + "/Pivo");
                 sprite(p + "/Knob");
@@ -495,31 +495,32 @@ namespace TCar.Play
             for (int i = 0; i < 4; i++) { liner(t + "/" + lines[i]); at(t + "/" + lines[i], 0, ys[i], 0); }
             text("GamePage/Dialogs/Logger/Log0");
 
-            // icons: tagged colliders on layer Gui, each with a ring sprite
+            // icons: tagged colliders on layer Gui, each with a ring sprite. GuiMover hides the right column (its "lt"
+            // items) by +x, the left column ("rt") by -x, the top row ("up", the uppers) by +y, the controls by -y
             GuiItems it = gc.items;
             GuiSprites sp = gc.sprites;
-            sp.ringA = icon(h + "/IconA", "IconA", -7.5f, 1.5f, ref it.bonA);
-            sp.ringN = icon(h + "/IconN", "IconN", -7.5f, 2.5f, ref it.bonN);
-            sp.ringT = icon(h + "/IconT", "IconT", -7.5f, 0.5f, ref it.bonT);
-            sp.ringL = icon(h + "/IconL", "IconL", -7.5f, -0.5f, ref it.bonL);
-            sp.ringV = icon(h + "/IconV", "IconV", -7.5f, -1.5f, ref it.bonV);
-            sp.ringR = icon(h + "/IconR", "IconR", -7.5f, -2.5f, ref it.bonR);
-            sp.ringC = icon(h + "/IconC", "IconC", 7.5f, 2.5f, ref it.bonC);
-            sp.ringD = icon(h + "/IconD", "IconD", 7.5f, 1.5f, ref it.bonD);
-            sp.ringE = icon(h + "/IconE", "IconE", 7.5f, 0.5f, ref it.bonE);
-            icon(h + "/IconMenu", "IconMenu", 7.5f, 4.3f, ref it.menu);
+            sp.ringA = icon(h + "/IconA", "IconA", 7.5f, 1.5f, ref it.bonA);
+            sp.ringN = icon(h + "/IconN", "IconN", 7.5f, 2.5f, ref it.bonN);
+            sp.ringT = icon(h + "/IconT", "IconT", 7.5f, 0.5f, ref it.bonT);
+            sp.ringL = icon(h + "/IconL", "IconL", 7.5f, -0.5f, ref it.bonL);
+            sp.ringV = icon(h + "/IconV", "IconV", 7.5f, -1.5f, ref it.bonV);
+            sp.ringR = icon(h + "/IconR", "IconR", 7.5f, -2.5f, ref it.bonR);
+            sp.ringC = icon(h + "/IconC", "IconC", -7.5f, 2.5f, ref it.bonC);
+            sp.ringD = icon(h + "/IconD", "IconD", -7.5f, 1.5f, ref it.bonD);
+            sp.ringE = icon(h + "/IconE", "IconE", -7.5f, 0.5f, ref it.bonE);
+            icon(h + "/IconMenu", "IconMenu", -7.5f, 4.3f, ref it.menu);
             icon(h + "/IconP", "IconP", -4, 4.4f, ref it.bonP);
             icon(h + "/Icon1", "Icon1", -3, 4.4f, ref it.bon1);
             icon(h + "/Icon2", "Icon2", -2, 4.4f, ref it.bon2);
             icon(h + "/Icon3", "Icon3", -1, 4.4f, ref it.bon3);
             icon(h + "/Icon4", "Icon4", 0, 4.4f, ref it.bon4);
             GameObject none = null;
-            icon(h + "/IconTop", "IconTop", 7.5f, 3.4f, ref none);
+            icon(h + "/IconTop", "IconTop", -7.5f, 3.4f, ref none);
             icon(h + "/IconNav1", "IconNav1", -4, -4.3f, ref none);
             icon(h + "/IconNav2", "IconNav2", 4, -4.3f, ref none);
-            icon(h + "/IconHand", "IconHand", 2, -4.3f, ref it.hand);
-            icon(h + "/IconDial", "IconDial", 0, -4.3f, ref it.dialog);
-            at(h + "/Rose", 6.5f, -3.5f, 0);
+            icon(h + "/IconHand", "IconHand", 4, 4.4f, ref it.hand);
+            icon(h + "/IconDial", "IconDial", 3, 4.4f, ref it.dialog);
+            at(h + "/Rose", 7.6f, -3.8f, 0).transform.localScale = Vector3.one * 0.5f;   // narrower than its slide (1.4)
             it.rose = at(h + "/Rose");
             sp.ringUp = icon(h + "/Rose/IconUp", "IconUp", 0, 0.8f, ref none); sp.arrowUp = at(h + "/Rose/IconUp").GetComponent<SpriteRenderer>();
             sp.ringDn = icon(h + "/Rose/IconDown", "IconDown", 0, -0.8f, ref none); sp.arrowDn = at(h + "/Rose/IconDown").GetComponent<SpriteRenderer>();
@@ -545,7 +546,7 @@ namespace TCar.Play
             gc.icons.gclear.go = at(h + "/GClear");
             add<GismoInfo>(h + "/GClear").gtype = GismoType.Clear;
             at(h + "/GClear").GetComponent<GismoInfo>().id = -1;   // no marker's id
-            gc.icons.gkeep.go = at(h + "/GKeep", 2, -4.3f, 0);   // the hand's home: dropped there, the target is kept
+            gc.icons.gkeep.go = at(h + "/GKeep", 4, 4.4f, 0);   // the hand's home: dropped there, the target is kept
             add<GismoInfo>(h + "/GKeep").gtype = GismoType.Keep;
             at(h + "/GKeep").GetComponent<GismoInfo>().id = -1;
             box(h + "/GKeep", "Gismo", null, new Vector3(1, 1, 0.1f));
@@ -562,15 +563,15 @@ namespace TCar.Play
             gc.fuelometer.needle = sprite(h + "/Fuelo/Needle").gameObject;
             gc.fuelometer.pumpRender = sprite(h + "/Fuelo/Pump");
             gc.fuelometer.pumpGob = gc.fuelometer.pumpRender.gameObject;
-            it.heart = at(h + "/Heart", -6, -4.4f, 0);
+            it.heart = at(h + "/Heart", -6, 4.4f, 0);
             gc.health.go = it.heart;
             gc.health.gear.heart = sprite(h + "/Heart/Gear");
             gc.health.gear.hearts = sprites(7);
             gc.health.body.heart = sprite(h + "/Heart/Body");
             gc.health.body.hearts = sprites(1);
-            it.score = at(h + "/Score", -5, 3.4f, 0);
+            it.score = at(h + "/Score", 6, 3.4f, 0);
             liner(h + "/Score/value", "", "shade");
-            it.frames = at(h + "/Frames", -7.5f, 4.4f, 0);
+            it.frames = at(h + "/Frames", 7.5f, 4.4f, 0);
             gc.frames.frequency = text(h + "/Frames/Fps");
 
             // mover curves: 1 = at home; curve1 slides out (0 → 1 falls to 0), curve2 slides in

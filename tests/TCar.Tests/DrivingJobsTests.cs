@@ -173,7 +173,7 @@ namespace TCar.Tests
             myCar.transform.rotation = Quaternion.Euler(0, 30, 120);    // lying on its side
             myCar.tank.fuel.level = 0.1f;
             myCar.health.gear.value = 0.2f;
-            string seen = g.run("key R", "wait 1");
+            string seen = g.run("tap GamePage/Hud/IconR", "wait 1");
             Assert.Contains("The Car is revived", seen);
             Assert.Contains("Prize01: -100", seen);
             Assert.Equal(900, Scoring.score.value);

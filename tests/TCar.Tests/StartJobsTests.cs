@@ -1,3 +1,4 @@
+using System.Linq;
 using TCar;
 using TCar.Menu;
 using UnityEngine;
@@ -152,6 +153,13 @@ namespace TCar.Tests
             Assert.False(gui.sprites.ringL.enabled);
             Assert.Contains("Fps: ", g.output.ToString());
             Assert.Contains("value: 1000", g.output.ToString());
+            // the own car's dialog slides every HUD item off the screen (by half an icon), closing it brings each back
+            Transform[] hud = typeof(GuiItems).GetFields().Select(f => ((GameObject)f.GetValue(gui.items)).transform).ToArray();
+            System.Func<Transform, Vector3> vp = t => gui.guiCamera.WorldToViewportPoint(t.position) - new Vector3(0.5f, 0.5f, 0);
+            g.run("key T", "key T", "key T", "key T", "key T", "key T", "key T", "wait 10", "tap GamePage/Hud/IconDial", "wait 120");
+            Assert.All(hud, t => Assert.True(Mathf.Abs(vp(t).x) > 0.52f || Mathf.Abs(vp(t).y) > 0.54f, t.name));
+            g.run("tap GamePage/Dialogs/Boxes/Blooms/BloomCar/Center", "wait 120");
+            Assert.All(hud, t => Assert.True(Mathf.Abs(vp(t).x) < 0.5f && Mathf.Abs(vp(t).y) < 0.5f, t.name));
         }
     }
 }
