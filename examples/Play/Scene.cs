@@ -283,10 +283,11 @@ namespace TCar.Play
             {
                 MissionControl mc = add<MissionControl>("GameCon/Missions/" + t);
                 mc.type = t;
-                mc.caption = "";
+                mc.caption = t == MissionType.None ? "" : t.ToString();
                 mc.abouts = new[] { "", "" };
                 mc.sprite = new Sprite();
             }
+            mission(persons[0].store, MissionType.FindLamp);   // Mick offers to find his lamp
             foreach (IconType t in Enum.GetValues(typeof(IconType)))
             {
                 IconControl ic = add<IconControl>("GameCon/Icons/" + t);
@@ -317,6 +318,15 @@ namespace TCar.Play
             si.concern = concern;
             si.about = new string[0];
             s.items.Add(si);
+        }
+
+        // a mission entry made the same way, its mission control set directly
+        static void mission(StoreControl s, MissionType t)
+        {
+            StoreMission sm = (StoreMission)RuntimeHelpers.GetUninitializedObject(typeof(StoreMission));
+            sm.mcon = at("GameCon/Missions/" + t).GetComponent<MissionControl>();
+            sm.about = new string[0];
+            s.missions.Add(sm);
         }
 
         static ObjectInfo info(string path, string label, ObjectClass oc, ObjectType ot, ObjectControl ocon, float radius, Vector3 heights)
@@ -442,6 +452,7 @@ namespace TCar.Play
             cc.store.loadSlots = bus ? 10 : 5;
             cc.store.missionSlots = 3;
             if (!bus) stock(cc.store, ItemType.GoldStone, ItemConcern.Owned, 2);   // cargo to unload
+            if (!bus) { mission(cc.store, MissionType.DeliverGold); mission(cc.store, MissionType.FindLamp); }   // its gold, Mick's lamp
             cc.screenName = bus ? "City Bus" : "Mini";
             cc.screenColors = new[] { Color.white, new Color(1, 0.92f, 0.016f), Color.red };
             cc.about = new[] { bus ? "Takes the town's people" : "Small and quick", "from stop to stop." };

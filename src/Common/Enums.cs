@@ -5,7 +5,7 @@ namespace TCar
     // children of "GameCon/Items", child 0 = None (ItemMaster.itemNone)
     public enum ItemType { None, LightArmour, ShortSword, MagicWand, SmallAxe, GoldStone, VikingHelmet, MagicScroll, HeartStone, MagicLamp, WesternHat, KnightShield }
     // children of "GameCon/Missions", child 0 = None (MissionMaster.missionNone)
-    public enum MissionType { None }
+    public enum MissionType { None, DeliverGold, FindLamp }
     public enum MissionStatus { None }
     // children of "GameCon/Icons"
     public enum IconType { IconCarInventory, IconCarMissions, IconPersonWishes, IconPersonWishCandle }

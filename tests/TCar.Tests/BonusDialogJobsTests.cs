@@ -173,6 +173,7 @@ namespace TCar.Tests
             Assert.Contains("Text: Wish...", seen);
             seen = g.run("tap " + D + "Panels/PanelInventory/Buttons/Action", "wait 90");
             Assert.Contains("L0: > My Wish <", seen);
+            Assert.Contains("L0: FindLamp", seen);
             Assert.Equal(DiaBookPage.PersonMissions, dialogs.page.state);
             g.run("tap " + D + "Panels/PanelMissions/Buttons/Cross", "wait 60");
             Assert.Equal(DiaBookPage.PersonBloom, dialogs.page.state);
@@ -210,7 +211,9 @@ namespace TCar.Tests
             Assert.Contains("L0: Mini", seen);
             Assert.Contains("L1: 30 of 60", seen);
             seen = g.run("tap " + D + "Panels/PanelStats/Buttons/Cross", "wait 60", "tap " + D + "Blooms/BloomCar/Nodes/N2", "wait 120");
-            Assert.Contains("L1: (none)", seen);
+            Assert.Contains("L1: (two)", seen);
+            Assert.Contains("L0: DeliverGold", seen);
+            Assert.Contains("L0: FindLamp", g.run("tap " + D + "Panels/PanelMissions/Buttons/Right", "wait 120"));
             seen = g.run("tap " + D + "Panels/PanelMissions/Buttons/Cross", "wait 60", "tap " + D + "Blooms/BloomCar/Nodes/N1", "wait 120");
             Assert.Contains("L1:  2 Items", seen);
             g.run("tap " + D + "Panels/PanelInventory/Buttons/Cross", "wait 60", "tap " + D + "Blooms/BloomCar/Center", "wait 60");
