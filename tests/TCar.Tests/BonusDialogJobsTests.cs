@@ -122,6 +122,10 @@ namespace TCar.Tests
             Assert.Contains("Header: You have reached your destination !", seen);
             Assert.True(GuiAiming.o.goal.active);
             Assert.True(GuiControl.o.icons.dial.ring2.activeSelf);
+            g = Game.started();                                 // re-aimed from Home 1 to Home 2, both far
+            seen = g.run("key T", "wait 5", "key T", "wait 5", "key E", "wait 30", "hold UpArrow 80", "hold LeftArrow 25", "hold UpArrow 20", "wait 20");
+            Assert.Contains("sound BfxGongAShort01", seen);
+            Assert.Contains("Header: You have reached your destination !", seen);
         }
 
         [Fact]

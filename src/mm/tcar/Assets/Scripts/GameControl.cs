@@ -521,7 +521,7 @@ namespace TCar
                 change = true;
                 if (newPos == 1) leaves = true;
                 if (newPos == 2) enters = true;
-            }
+            } else ObjectMaster.reaimed = false;
 
             pos0 = pos;
         }
