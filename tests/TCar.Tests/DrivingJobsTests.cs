@@ -171,6 +171,7 @@ namespace TCar.Tests
             Game g = Game.started();
             myCar.transform.position = new Vector3(3, 2, 3);
             myCar.transform.rotation = Quaternion.Euler(0, 30, 120);    // lying on its side
+            g.run("wait 30");                                           // fallen over: Stats shows the crash
             myCar.tank.fuel.level = 0.1f;
             myCar.health.gear.value = 0.2f;
             string seen = g.run("key R", "wait 1");
@@ -179,6 +180,8 @@ namespace TCar.Tests
             Assert.Equal(900, Scoring.score.value);
             Assert.Equal(1f, myCar.tank.fuel.level);
             Assert.Equal(1f, myCar.health.gear.value);
+            Assert.Equal(100f, myCar.stats.healthBody);
+            Assert.True(myCar.transform.position.y < 0.05f);           // on the ground, not on its own roof
             g.run("wait 30");
             Assert.True(Vector3.Angle(Vector3.up, myCar.transform.up) < 0.1f);      // upright on the ground, same heading
             Assert.Equal(30f, myCar.transform.eulerAngles.y, 1);

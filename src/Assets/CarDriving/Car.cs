@@ -492,6 +492,7 @@ namespace TCar
     {
       health.gear.value = 1f;
       health.body.value = 1f;
+      stats.healthDirty = true;
     }
     void rescueMe()
     {
@@ -499,7 +500,7 @@ namespace TCar
       Transform   tm  = gob.transform;
       Ray rey = new Ray(new Vector3(tm.position.x, 500f, tm.position.z), Vector3.down);
       //
-      if(Physics.Raycast(rey, out info, 1000f))
+      if(Physics.Raycast(rey, out info, 1000f, LayerMasks.anyStructureNotCar))
       {
         Vector3 flat = new Vector3(tm.forward.x, 0f, tm.forward.z).normalized;
         gob.transform.LookAt(tm.position + flat);
