@@ -239,7 +239,8 @@ namespace TCar.Tests
         {
             Game g = Game.started();
             CarControl car = myCar;
-            string seen = g.run("key E", "wait 60", "hold UpArrow 20", "key Alpha4", "wait 240");
+            car.transform.position = new Vector3(12, 0, -5);     // facing a tree at z = 5: the crash leaves Stats at 91 %
+            string seen = g.run("key E", "wait 60", "hold UpArrow 60", "key Alpha4", "wait 240");
             Assert.Contains("The Car is broken !", seen);
             Assert.Contains("sound PowDown", seen);
             Assert.Contains("sound PowFlash", seen);
@@ -255,6 +256,7 @@ namespace TCar.Tests
             Assert.Equal(CarState.Normal, car.state);
             Assert.True(car.gameObject.activeSelf);
             Assert.Equal(1f, car.health.gear.value);
+            Assert.Equal(100f, car.stats.healthBody);
             Assert.Equal(1f, car.tank.fuel.level);
             Assert.Equal(1f, Time.timeScale);
         }

@@ -42,6 +42,7 @@ public class CarBreaker : MonoBehaviour
         // reset health
         cc.health.setValues(2);
         cc.tank.fuel.level       = 1.0f;
+        cc.stats.healthDirty     = true;
 
         // show car
         cc.gameObject.SetActive(true);
