@@ -113,6 +113,9 @@ namespace TCar.Tests
             Assert.True(myCar.motion.fore.speed < fast);
             g.run("hold DownArrow 80");
             Assert.True(myCar.motion.fore.speed < 0f);
+            myCar.transform.position = new Vector3(12, 0, 9);       // reversing towards a tree at z = 5
+            Assert.DoesNotContain("sound BfxNoisyCrash04", g.run("hold DownArrow 30"));
+            Assert.True(myCar.transform.position.z > 7f);            // slowed before it by the rear bumper
         }
 
         [Fact]

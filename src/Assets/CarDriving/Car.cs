@@ -163,7 +163,7 @@ namespace TCar
       hit     = Physics.Raycast(rr, points.bumper.x*0.5f + 0.16f, LayerMasks.anyStructure);
       contacts.bumpers.x = (hit? 1: 0);
       //
-      rr      = new Ray(ct.position + ct.up * 0.35f + ct.forward * points.bumper.y*0.5f, ct.forward);
+      rr      = new Ray(ct.position + ct.up * 0.35f + ct.forward * points.bumper.y*0.5f, -ct.forward);
       hit     = Physics.Raycast(rr, -points.bumper.y*0.5f + 0.1f, LayerMasks.anyStructure);
       contacts.bumpers.y = (hit? 1: 0);
       //
