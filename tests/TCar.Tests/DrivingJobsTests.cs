@@ -176,6 +176,7 @@ namespace TCar.Tests
             Game g = Game.started();
             myCar.transform.position = new Vector3(3, 2, 3);
             myCar.transform.rotation = Quaternion.Euler(0, 30, 120);    // lying on its side
+            g.run("wait 30");                                           // fallen over: Stats shows the crash
             myCar.tank.fuel.level = 0.1f;
             myCar.health.gear.value = 0.2f;
             string seen = g.run("tap GamePage/Hud/IconR", "wait 1");
@@ -184,6 +185,8 @@ namespace TCar.Tests
             Assert.Equal(900, Scoring.score.value);
             Assert.Equal(1f, myCar.tank.fuel.level);
             Assert.Equal(1f, myCar.health.gear.value);
+            Assert.Equal(100f, myCar.stats.healthBody);
+            Assert.True(myCar.transform.position.y < 0.05f);           // on the ground, not on its own roof
             g.run("wait 30");
             Assert.True(Vector3.Angle(Vector3.up, myCar.transform.up) < 0.1f);      // upright on the ground, same heading
             Assert.Equal(30f, myCar.transform.eulerAngles.y, 1);
@@ -230,7 +233,8 @@ namespace TCar.Tests
         {
             Game g = Game.started();
             CarControl car = myCar;
-            string seen = g.run("key E", "wait 60", "hold UpArrow 20", "key Alpha4", "wait 240");
+            car.transform.position = new Vector3(12, 0, -5);     // facing a tree at z = 5: the crash leaves Stats at 91 %
+            string seen = g.run("key E", "wait 60", "hold UpArrow 60", "key Alpha4", "wait 240");
             Assert.Contains("The Car is broken !", seen);
             Assert.Contains("sound PowDown", seen);
             Assert.Contains("sound PowFlash", seen);
@@ -246,6 +250,7 @@ namespace TCar.Tests
             Assert.Equal(CarState.Normal, car.state);
             Assert.True(car.gameObject.activeSelf);
             Assert.Equal(1f, car.health.gear.value);
+            Assert.Equal(100f, car.stats.healthBody);
             Assert.Equal(1f, car.tank.fuel.level);
             Assert.Equal(1f, Time.timeScale);
         }
