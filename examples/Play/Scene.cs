@@ -571,7 +571,8 @@ namespace TCar.Play
             gc.tachometer.go = at(h + "/Tacho", -2, -3.6f, 0);
             gc.tachometer.needle = sprite(h + "/Tacho/Needle").gameObject;
             gc.fuelometer.go = at(h + "/Fuelo", 2, -3.6f, 0);
-            gc.fuelometer.needle = sprite(h + "/Fuelo/Needle").gameObject;
+            gc.fuelometer.needleRender = sprite(h + "/Fuelo/Needle");
+            gc.fuelometer.needle = gc.fuelometer.needleRender.gameObject;
             gc.fuelometer.pumpRender = sprite(h + "/Fuelo/Pump");
             gc.fuelometer.pumpGob = gc.fuelometer.pumpRender.gameObject;
             it.heart = at(h + "/Heart", -6, 4.4f, 0);

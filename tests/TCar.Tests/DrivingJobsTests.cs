@@ -126,6 +126,9 @@ namespace TCar.Tests
             Assert.True(myCar.tank.connected);
             Assert.True(myCar.tank.fuel.level > 0.3f && myCar.tank.fuel.level < 1);
             Assert.Contains("sound FuelFillUp10", seen);
+            GuiFuelometer gauge = GuiControl.o.fuelometer;             // the pump bounces in its colour, the needle takes the fuel's
+            Assert.Equal(myCar.tank.pump.gcolor, gauge.pumpRender.color);
+            Assert.Equal(myCar.tank.pump.ncolor, gauge.needleRender.color);
             Assert.Contains("The Fuel Tank is full", g.run("wait 150"));
             Assert.True(myCar.tank.fuel.level > 0.99f);
         }

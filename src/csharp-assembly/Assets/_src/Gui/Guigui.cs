@@ -213,7 +213,7 @@ namespace TCar
 			
 			pumpGob.transform.localScale = cc.tank.pump.gscale;
 			pumpRender.color = cc.tank.pump.gcolor;
-			pumpRender.color = cc.tank.pump.ncolor;
+			needleRender.color = cc.tank.pump.ncolor;
 		}
 	}
 
