@@ -129,7 +129,7 @@ namespace TCar.Play
         }
 
         // tap PATH, or "tap screen" (a corner without buttons); press PATH N [DX DY]: pressed on the object
-        // for 2 frames, then dragged by DX DY (world units) and held there N frames
+        // for 2 frames, then dragged by DX DY (world units) and held there N frames (held where pressed if it has left the screen)
         void tap(string path, int frames = 1, float dx = 0, float dy = 0)
         {
             Vector3? a = point(path);
@@ -140,7 +140,8 @@ namespace TCar.Play
             if (frames > 1)
             {
                 GameObject go = find(path);
-                p = cameraFor(go).WorldToScreenPoint(go.transform.position + new Vector3(dx, dy, 0));
+                Camera cam = go == null ? null : cameraFor(go);
+                if (cam != null) p = cam.WorldToScreenPoint(go.transform.position + new Vector3(dx, dy, 0));
                 Engine.setMouse(new Vector3(p.x, p.y, 0), true);
                 step(frames);
             }

@@ -442,7 +442,7 @@ namespace TCar.Play
             cc.motion.fore.limit = bus ? new Vector2(-2, 8) : new Vector2(-3, 12);
             cc.motion.turn.limit = new Vector2(-60, 60);
             cc.points.wheel = new Vector2(size.z / 3, -size.z / 3);
-            cc.points.bumper = new Vector2(size.z - 0.2f, -(size.z - 0.2f));
+            cc.points.bumper = new Vector2(size.z / 2, -size.z / 2);
             cc.contacts.ground.reach = 0.5f;
             cc.shadows.s1.pos = new Vector3(0, 0, size.z / 4);
             cc.shadows.s2.pos = new Vector3(0, 0, -size.z / 4);

@@ -111,6 +111,10 @@ namespace TCar.Tests
             Assert.True(GuiAiming.o.pointer.target.has);
             Assert.Contains("sound FxLockOff10", g.run("drag GamePage/Hud/IconHand screen", "wait 10"));
             Assert.False(GuiAiming.o.pointer.target.has);
+            g.run("press GamePage/Hud/IconHand 10 0 1");              // markers on screen show their symbols, the others an edge arrow
+            AimGismo[] marks = GuiAiming.o.chooser.gismos.Where(a => !a.ownCar).ToArray();
+            Assert.Contains(marks, a => a.seen);
+            Assert.All(marks, a => Assert.True(a.sym1R.enabled == a.seen && a.arrowR.enabled != a.seen));
         }
 
         [Fact]
@@ -163,6 +167,8 @@ namespace TCar.Tests
         public void Job28ResidentsAndThePersonsAboutAndWishes()
         {
             Game g = atHome();
+            HomeControl home = HomeMaster.getAimHome();
+            home.persons = home.persons.Append(home.persons[1]).ToArray();   // three residents, two person nodes
             string seen = g.run("tap " + D + "Blooms/BloomHome/Nodes/N3", "wait 60");
             Assert.Contains("t0: Mick", seen);
             Assert.Contains("t1: Smith", seen);
@@ -216,6 +222,12 @@ namespace TCar.Tests
             Assert.Contains("L1: 30 of 60", seen);
             seen = g.run("tap " + D + "Panels/PanelStats/Buttons/Cross", "wait 60", "tap " + D + "Blooms/BloomCar/Nodes/N2", "wait 120");
             Assert.Contains("L1: (two)", seen);
+            PanelLiner[] titles = dialogs.panelMissions.head.titles;  // "Car Missions" "(two)": the head is as wide as both
+            float w0 = 0, w1 = 0, w = 0;
+            titles[0].updateWidth(1, ref w0);
+            titles[1].updateWidth(1, ref w1);
+            dialogs.panelMissions.head.updateTitleWidth(1, ref w);
+            Assert.Equal(w0 + w1, w, 3);
             Assert.Contains("L0: DeliverGold", seen);
             Assert.Contains("L0: FindLamp", g.run("tap " + D + "Panels/PanelMissions/Buttons/Right", "wait 120"));
             seen = g.run("tap " + D + "Panels/PanelMissions/Buttons/Cross", "wait 60", "tap " + D + "Blooms/BloomCar/Nodes/N1", "wait 120");

@@ -25,6 +25,10 @@ namespace TCar.Tests
             Assert.Single(info);
             Assert.Equal(Path.GetFileName(info[0]).Substring(4), Path.GetFileName(data.Single()).Substring(5));
             Assert.Contains("game0/b1/text: SaveGame ", g.run("tap screen", "tap Menu/pInGame/Buttons/load", "wait 5"));
+            File.Delete(data[0]);                                   // a slot whose data file is gone does not load
+            Assert.Contains("Your Game was not loaded!", g.run("tap Menu/pChoose/Buttons2/game0", "tap Menu/pConfirm/Buttons/confirm0"));
+            Directory.Delete(g.data, true);                         // nowhere to write: not saved
+            Assert.Contains("Your Game was not saved!", g.run("tap screen", "wait 5", "tap Menu/pChoose/Buttons1/back", "wait 5", "tap Menu/pInGame/Buttons/save", "tap Menu/pConfirm/Buttons/confirm0"));
         }
 
         // the data of both cars, the score, coins and goods come back from the files, camera and HUD on the saved player's car
@@ -151,6 +155,9 @@ namespace TCar.Tests
             Assert.Contains("sound SwLightOff12", seen);
             Assert.False(myCar.devs.lights.headLight.enabled);
             Assert.Same(head.materialOff, head.renderRight.sharedMaterial);
+            int id = new Material((Shader)null).GetInstanceID();   // objects count down: no lamp gets a copy of its material each frame
+            g.run("wait 5");
+            Assert.InRange(id - new Material((Shader)null).GetInstanceID(), 1, 5);
         }
 
         // from a standstill at the start; the seed makes the car's own pick at the T-crossing (z = 65) a Left

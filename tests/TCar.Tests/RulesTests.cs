@@ -73,5 +73,20 @@ namespace TCar.Tests
             Assert.Equal(3, p.select.level);
             Assert.Equal(500f, p.getLevelLeapCosts());
         }
+
+        [Fact]
+        public void HomeCostsReadDotDecimalsInAnyCulture()
+        {
+            System.Globalization.CultureInfo was = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                HomeMaintenance m = new HomeMaintenance(null);
+                m.copyCosts(new[] { "0,25,1", "50.5,50,0.5", "100,100,1", "200,125,1" });
+                Assert.Equal(50.5f, m.levelInfo[1].price);
+                Assert.Equal(0.5f, m.levelInfo[1].pscale);
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = was; }
+        }
     }
 }

@@ -23,6 +23,8 @@ namespace TCar.Tests
             Assert.Equal(GameMode.InMenu, GameCon.mode);
             Assert.Same(MenuCon.pages.pStart, MenuCon.browser.page);
             Assert.Equal(Sim.State.isPaused, Sim.state);
+            g.run("press screen 5");                                // a long press where no button is
+            Assert.Same(MenuCon.pages.pStart, MenuCon.browser.page);
         }
 
         [Fact]
@@ -123,9 +125,16 @@ namespace TCar.Tests
             Assert.True(myCar.motion.fore.speed < fast);
             g.run("hold DownArrow 80");
             Assert.True(myCar.motion.fore.speed < 0f);
-            myCar.transform.position = new Vector3(12, 0, 9);       // reversing towards a tree at z = 5
-            Assert.DoesNotContain("sound BfxNoisyCrash04", g.run("hold DownArrow 30"));
-            Assert.True(myCar.transform.position.z > 7f);            // slowed before it by the rear bumper
+            myCar.motion.fore.speed = 0;                             // a bumper touches what is at its end of the car (Mini: 3 m long)
+            myCar.transform.position = new Vector3(12, 0, 2.5f);     // the front 0.5 m short of a tree trunk (z 4.5 to 5.5)
+            g.run("wait 1");
+            Assert.Equal(Vector2.zero, myCar.contacts.bumpers);
+            myCar.transform.position = new Vector3(12, 0, 2.9f);     // 0.1 m short
+            g.run("wait 1");
+            Assert.Equal(new Vector2(1, 0), myCar.contacts.bumpers);
+            myCar.transform.position = new Vector3(12, 0, 7.05f);    // the rear 0.05 m past the trunk
+            g.run("wait 1");
+            Assert.Equal(new Vector2(0, 1), myCar.contacts.bumpers);
         }
 
         [Fact]

@@ -781,7 +781,7 @@ namespace TCar
         if (abs > 100f) quality = CarDriveQuality.Wildly;
         if (abs <= 100f) quality = CarDriveQuality.Curvy;
         if (abs <= 30f) quality = CarDriveQuality.Calm;
-        if (goal.drift.now > 0.15f) quality = CarDriveQuality.Turning;
+        if (Mathf.Abs(goal.drift.now) > 0.15f) quality = CarDriveQuality.Turning;
         //
         calmSince += 0.5f;
         if (abs > 60f) calmSince = 0;

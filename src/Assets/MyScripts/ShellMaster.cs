@@ -54,11 +54,10 @@ namespace TCar
 		// Populates the global list shells if called
 		private static void loadList(Transform root)
 		{
-			int i = 0;
 			shells = new List<ShellInfo>();
 
 			foreach(Transform tr in root)
-			{	shellAdd(i++, tr.GetComponent<ShellInfo>());
+			{	shellAdd(shells.Count, tr.GetComponent<ShellInfo>());
 			}
 			root.gameObject.GetComponent<ShellMaster>().shellInfos = shells.ToArray();
 		}

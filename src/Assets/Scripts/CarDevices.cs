@@ -86,19 +86,19 @@ public class CarDeviceLight
     {
         if (lon)
         {
-            if (renderLeft.material != materialOn)
-                renderLeft.material = materialOn;
+            if (renderLeft.sharedMaterial != materialOn)
+                renderLeft.sharedMaterial = materialOn;
 
-            if (renderRight.material != materialOn)
-                renderRight.material = materialOn;
+            if (renderRight.sharedMaterial != materialOn)
+                renderRight.sharedMaterial = materialOn;
         }
         else
         {
-            if (renderLeft.material != materialOff)
-                renderLeft.material = materialOff;
+            if (renderLeft.sharedMaterial != materialOff)
+                renderLeft.sharedMaterial = materialOff;
 
-            if (renderRight.material != materialOff)
-                renderRight.material = materialOff;
+            if (renderRight.sharedMaterial != materialOff)
+                renderRight.sharedMaterial = materialOff;
         }
     }
 }

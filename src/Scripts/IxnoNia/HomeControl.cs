@@ -107,9 +107,9 @@ public class HomeProperty
 		for(int i=0;i<4;i++)
 		{
 			string[] cost = costs[i].Split(new char[] { ',' });
-			levelInfo[i].price = float.Parse(cost[0]);
-			levelInfo[i].percent = float.Parse(cost[1]);
-			levelInfo[i].pscale = float.Parse(cost[2]);
+			levelInfo[i].price = float.Parse(cost[0], System.Globalization.CultureInfo.InvariantCulture);
+			levelInfo[i].percent = float.Parse(cost[1], System.Globalization.CultureInfo.InvariantCulture);
+			levelInfo[i].pscale = float.Parse(cost[2], System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 
@@ -210,6 +210,7 @@ public class HomeMaintenance : HomeProperty
 	public void	applyLevel()
 	{
 		acceptLevel();
+		percent = select.percent;
 		// write it -- money was paid
 		hc.maintainPercent = select.percent;		
 	}

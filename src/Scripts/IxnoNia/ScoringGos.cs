@@ -220,7 +220,7 @@ public class PrizePool
 	{
 		foreach (Prize p in prizes) 
 		{
-			if(p.state == state) return p;
+			if(p.state == state && !p.wakeup) return p;
 		}
 
 		return null;

@@ -53,6 +53,7 @@ public class PanelHead
 		float wtotal = 0;
 		for( int i = 0; i < titles.Length; i++ )
 		{
+			width_ = 0;
 			titles[i].updateWidth( textSelect, ref width_ );
 			wtotal += width_;
 		}

@@ -129,7 +129,7 @@ namespace TCar
 				if (tv == 1)
 					create (i, "A", Smokes.sc.prefabBall1, Smokes.sc.smokeBalls);	// relativly transparent
 				if (tv == 2)
-					create (i, "B", Smokes.sc.prefabBall2, Smokes.sc.smokeClouds);	// definitly dense
+					create (i, "B", Smokes.sc.prefabBall2, Smokes.sc.smokeBalls);	// definitly dense
 				sren = goc.GetComponent<SpriteRenderer> ();
 			}
 			if (t == SmokeType.Cloud) {

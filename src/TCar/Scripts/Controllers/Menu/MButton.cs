@@ -213,8 +213,8 @@ public void applyChanges() {
 			}
 		}
 
-	// Double1 Button
-	if (kind == MButtonKind.Dub1) {
+	// Double1 and Double2 Button
+	if (kind == MButtonKind.Dub1 || kind == MButtonKind.Dub2) {
 
 		// handle change of text in display
 		if (events.newText) {

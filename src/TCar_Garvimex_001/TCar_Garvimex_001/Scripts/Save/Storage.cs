@@ -249,17 +249,18 @@ namespace TCar.Save {
 			}
 		}
 
-		static void appendGame( GameType type ) {
+		static bool appendGame( GameType type ) {
 
 			DateTime dtime = DateTime.Now;
 			GameInfo info = new GameInfo( games.Count );
 			games.Add( info );
 			info.reset( type, dtime, 1 );
 			info.havData = 1;                     
-			info.fileSave( 0 );
+			bool saved = info.fileSave( 0 );
 			gdata.export( type );       
 			if( type == GameType.New ) gdata0.export( type );       
-			info.fileSave( 1 );
+			saved &= info.fileSave( 1 );
+			return saved;
 		}
 
 		static void addGameList() {
@@ -295,9 +296,9 @@ namespace TCar.Save {
 		// 5..
 
 		public static bool saveGameCurrent() {
-			appendGame( GameType.Fresh );
+			bool saved = appendGame( GameType.Fresh );
 			restoreGameIDs();
-			return true;
+			return saved;
 		}
 
 		public static bool loadGame( int gid ) {
@@ -309,10 +310,9 @@ namespace TCar.Save {
 			GameInfo info = games[gid];
 			int sid = info.gid;
 
-			info.fileLoad( 0 );
-			if( info.infoDataOkay() ) {
+			if( info.fileLoad( 0 ) && info.infoDataOkay() ) {
 				info.gid = sid;  // save index 
-				info.fileLoad( 1 );
+				if( !info.fileLoad( 1 ) ) return false;
 				gdata.import(); 
                 return true;
 			}
@@ -340,7 +340,7 @@ namespace TCar.Save {
 		                             
 		// 10..
 
-		public static void saveObject( object obj, int gid ) {
+		public static bool saveObject( object obj, int gid ) {
 			json  = JsonUtility.ToJson( obj, true );
 			path  = getFilePath( obj, gid );
   
@@ -350,24 +350,27 @@ namespace TCar.Save {
  				#pragma warning disable CS0618
 				Debug.LogError( "File Save Error: " + ex.Message );
  				#pragma warning restore CS0618
+				return false;
 			}
+			return true;
 		}
 
-		public static void loadObject( object obj, int gid ) {
+		public static bool loadObject( object obj, int gid ) {
 			path  = getFilePath( obj, gid );
-			loadObject( obj, path );
+			return loadObject( obj, path );
 		}
 
-		public static void loadObject( object obj, string path ) {
+		public static bool loadObject( object obj, string path ) {
 			try {
 				json = System.IO.File.ReadAllText( path );
 			} catch( Exception ex ) {  
  				#pragma warning disable CS0618
 				Debug.LogError( "File Load Error: " + ex.Message );
  				#pragma warning restore CS0618
-				return;
+				return false;
 			}
 			JsonUtility.FromJsonOverwrite( json, obj );
+			return true;
 		}
 
 		public static void fileDelete( object obj, int gid ) {
@@ -455,21 +458,23 @@ namespace TCar.Save {
 			GameBase.loadObject( this, path );
 		}
 
-		public void fileLoad( int data ) {
-			if( data <= 0 ) GameBase.loadObject( this, gid );
-			if( data >= 1 ) GameBase.loadObject( GameBase.gdata, gid );
+		public bool fileLoad( int data ) {
+			if( data <= 0 ) return GameBase.loadObject( this, gid );
+			if( data >= 1 ) return GameBase.loadObject( GameBase.gdata, gid );
+			return false;
 		}
 
-		public void fileSave( int data ) {
+		public bool fileSave( int data ) {
 			if( data <= 0 ) {
 				havInfo = 1;
-				GameBase.saveObject( this, gid ); 
+				return GameBase.saveObject( this, gid ); 
 			}
 			if( data >= 1 ) {
 				havData = 1;
 				GameBase.gdata.gid = gid;
-				GameBase.saveObject( GameBase.gdata, gid );
+				return GameBase.saveObject( GameBase.gdata, gid );
 			}
+			return false;
 		}
 
 		public void fileDelete( int data ) {

@@ -198,7 +198,7 @@ namespace TCar
         if(ag.alive)
         {
           bool focused = ig==gi.id;
-          bool hidden = ag.seen;
+          bool hidden = !ag.seen;
           bool me = ag.ownCar;
           Color color1 = ag.info.oi.ocolor1;
           Color color2 = ag.info.oi.ocolor2;

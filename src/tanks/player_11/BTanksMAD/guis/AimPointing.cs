@@ -381,7 +381,7 @@ namespace TCar
       float d = 0f;
       float e,f=0f;
       float g = Mathf.Abs(v.x)>0.0001f? v.y/v.x : 0f;
-      float h = Mathf.Abs(v.y)>0.0001f? v.x/v.y : 0f;
+      float h = Mathf.Abs(v.y)>0.0001f? v.x/v.y : Mathf.Infinity;
       if(Mathf.Abs(g)<=1f)
       {
         a = v.x<0f? -1f : 1f;

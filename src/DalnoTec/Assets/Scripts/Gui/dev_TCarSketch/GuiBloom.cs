@@ -59,7 +59,7 @@ public class GuiBloom
                 for (int k=0; k<nodes.Length; k++) {
                     nodes[k].go.SetActive(k<nodeCount);
                 }
-                for (int i=0; i<n; i++) {
+                for (int i=0; i<nodeCount-1; i++) {
                     nodes[a++].move.posHome = c0 + d*2.4f;
                     d = Quaternion.Euler(0,0,-addAngle) * d;
                     nodes[i+1].text.lines[0].setText(hcon.persons[i].names[0]);
