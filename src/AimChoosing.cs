@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Random=UnityEngine.Random;
-using CBF = Commons_Basic_Funcs;
 
 namespace TCar
 {

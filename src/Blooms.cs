@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CBF = Commons_Basic_Funcs;
 
 namespace TCar
 {

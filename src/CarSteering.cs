@@ -1,5 +1,4 @@
 using UnityEngine;
-using MadCommons;
 namespace TCar{
     // <Car steering devices: slides, wheel, etc>
     public class CarSteering : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MadCommons_MMC;
 
 namespace TCar {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MadCommons_MMC;
 
 namespace TCar
 {

@@ -2,7 +2,6 @@
 
 using UnityEngine;
 
-using MadCommons_MMC;
 
 using TCar.Save;
 
