@@ -22,22 +22,22 @@ public class CarExhaust
     {
         if (cc.devs.smoke.isOn & cc.devs.engine.isOn)
         {
-            float speel = Mathf.Abs(cc.motion.fore.speed) / cc.motion.fore.limit.y;
-            float revs  = speel*0.9f + (1-0.9f);     // engine revs
+            float speedLevel = Mathf.Abs(cc.motion.fore.speed) / cc.motion.fore.limit.y;
+            float revs  = speedLevel*0.9f + (1-0.9f);     // engine revs
             float boost = cc.devs.engine.pedal;
             float dif   = 1.0f/(revs*2.5f + boost*1.0f);
             if (Timing.ctime > time + dif * (0.1f))
             {
                 time  = Timing.ctime;
-                startSmoke(speel, revs, boost);
+                startSmoke(speedLevel, revs, boost);
             }
         }
     }
 
-    void startSmoke(float speel, float revs, float boost)
+    void startSmoke(float speedLevel, float revs, float boost)
     {
         float s = 0.5f + boost*0.2f + revs*0.0f;
-        if (speel > 0.05f & speel < 0.95f & UnityEngine.Random.value < 0.1f)
+        if (speedLevel > 0.05f & speedLevel < 0.95f & UnityEngine.Random.value < 0.1f)
         {
             Smokes.startSmoke(SmokeType.Cloud, outlet, s*0.25f, 
                         0.080f, 0.18f, 20, randCloudColor());

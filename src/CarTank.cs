@@ -174,10 +174,10 @@ public class CarTank
     private void fuelConsumeEvent()
     {
         float dt      = Timing.dtime * 0.25f;
-        float speel   = Mathf.Abs(cc.motion.fore.speed) / cc.motion.fore.limit.y;
+        float speedLevel = Mathf.Abs(cc.motion.fore.speed) / cc.motion.fore.limit.y;
         float boost   = cc.devs.engine.pedal;
         float turnOn  = cc.devs.engine.isOn ? 0.1f : 0;
-        float revs    = speel*0.5f + boost*0.5f;   // engine revs
+        float revs    = speedLevel*0.5f + boost*0.5f;   // engine revs
         float fuelDec = fuel.consumption * dt * (turnOn + revs);
         float level   = Mathf.MoveTowards(fuel.level, 0.0f, fuelDec);
 
