@@ -94,7 +94,7 @@ public class CarBreaker : MonoBehaviour
 
     public void copyCar()
     {
-        car           = Instantiate(cc.gob.transform) as Transform;
+        car           = Instantiate(cc.gob.transform);
         car.name      = cc.gob.name;
         car.transform.parent = this.transform;
 

@@ -658,7 +658,7 @@ public class CarNuker : MonoBehaviour {
             for(int i=0; i<count; i++){
                 Transform tfm = GameObject.Instantiate(
                     CarNuker.Fabs.o.fumes[0].transform.parent 
-                ) as Transform;
+                );
                 tfm.name = "f" + i.ToString("000");
                 tfm.parent = this.tm;
                 tfm.gameObject.SetActive(false);

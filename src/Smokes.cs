@@ -167,7 +167,7 @@ namespace TCar
 		private void create (int i, string prefix, GameObject prefab, GameObject parent)
 		{
 			index = i;
-			go = MonoBehaviour.Instantiate (prefab) as GameObject;
+			go = MonoBehaviour.Instantiate (prefab);
 			go.name = prefix + (i + 1).ToString ("000");
 			go.transform.parent = parent.transform;
 			goc = go.transform.FindChild ("Item").gameObject;

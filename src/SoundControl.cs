@@ -155,7 +155,7 @@ public static class Sounds
 	
 	private static void play (int i, float vol)
 	{
-		playOnce (audios [(int)i], vol, 1.0f);
+		playOnce (audios [i], vol, 1.0f);
 	}
 	
 	private static void playOnce (AudioSource sound, float vol, float pit)
