@@ -141,8 +141,7 @@ public class CarNuker : MonoBehaviour {
     
     // <Check if ready for nuking>
     bool waitReady(){
-        bool ready = (car.cc.sub.engine.state == EngineState.Off);
-        return ready;
+        return (car.cc.sub.engine.state == EngineState.Off);
     }
     
     // <Start emission of energy towards camera>
@@ -196,8 +195,7 @@ public class CarNuker : MonoBehaviour {
     
     // <Return an energy emission org>
     Vector3 getEpiCenter(){
-        Vector3 org = (car.cc.transform.position + (0.25f * car.cc.transform.up));
-        return org;
+        return (car.cc.transform.position + (0.25f * car.cc.transform.up));
     }
     
     // <The nuking phases>

@@ -58,19 +58,18 @@ namespace TCar
 
         public void update(float position)
         {
-            float p  = position;
             hit      = false;
             inside   = false;
 
             if (dir > 0)
             {
-                hit    |= posL <  pos & p >= pos;
-                inside |= p >= pos;
+                hit    |= posL <  pos & position >= pos;
+                inside |= position >= pos;
             }
             if (dir < 0)
             {
-                hit    |= posL >  pos & p <= pos;
-                inside |= p <= pos;
+                hit    |= posL >  pos & position <= pos;
+                inside |= position <= pos;
             }
 
             posL = position;

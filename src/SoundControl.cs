@@ -183,8 +183,7 @@ public static class Sounds
 	private static float retuned (float pitch, float variance)
     {
         float v = variance * 0.01f;
-        float p = pitch * UnityEngine.Random.Range (1.0f - v, 1.0f + v);
-        return p;
+        return pitch * UnityEngine.Random.Range (1.0f - v, 1.0f + v);
     }
 
     private static float retuneCorrectly (float pitch, float variance)
@@ -192,8 +191,7 @@ public static class Sounds
         // this version approximates the logarithmic behaviour of pitch
         // but needs a constraint on the domain of the variance
         float v = UnityEngine.Mathf.Clamp (1.0f + variance * 0.01f, 0.5f, 2.0f);
-        float p = pitch * UnityEngine.Random.Range (1.0f / v, 1.0f * v);
-        return p;
+        return pitch * UnityEngine.Random.Range (1.0f / v, 1.0f * v);
     }
 }
 

@@ -125,8 +125,7 @@ namespace TCar
 
 		public bool canCarry (float weight)
 		{
-			bool ret = totalWeight () + weight > payload;
-			return !ret;
+			return !(totalWeight () + weight > payload);
 		}
 
 		public float totalWeight ()
@@ -147,8 +146,7 @@ namespace TCar
 
 		private StoreItem itemGet (int index)
 		{
-			StoreItem ret = index >= 0 & index < ibrowse.count ? items [index] : null;
-			return ret;
+			return index >= 0 & index < ibrowse.count ? items [index] : null;
 		}
 
 		public StoreItem itemGetFocused ()

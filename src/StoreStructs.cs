@@ -110,12 +110,11 @@ public class StoreSession
 			log = 1;
 		if (item.netCount () == 0)
 			log = 2;
-		int a = dumpCount;
 		bool ok = item.icon.type != ItemType.None;
 		if (ok) {
 			if (log >= 0) {
 				sound = 1;
-				GuiText.pop (GuiText.Pos.Foot1, 3, "Items to unload: " + a);
+				GuiText.pop (GuiText.Pos.Foot1, 3, "Items to unload: " + dumpCount);
 			}
 			if (log == 1) {
 				sound = 1;
