@@ -345,12 +345,12 @@ namespace TCar
 			
 			if(pmask.isInventory)
 			{
-				StoreItem size	= store.itemGetFocused();
-				if(size.concern == ItemConcern.Owned)
+				StoreItem item	= store.itemGetFocused();
+				if(item.concern == ItemConcern.Owned)
 				{
 					reaction	= 1;
 				}
-				if(size.concern == ItemConcern.Wished)
+				if(item.concern == ItemConcern.Wished)
 				{
 					reaction	= 2;
 				}
@@ -599,9 +599,9 @@ namespace TCar
 
 				if(pmask.isInventory)
 				{
-					StoreItem size = store.itemGetFocused();
-					body.nums[3].setText(size.netCount() > 1 ? "x "+size.netCount():String.Empty);
-					body.nums[4].setText(size.netCount() < 1 ? "---":String.Empty);
+					StoreItem item = store.itemGetFocused();
+					body.nums[3].setText(item.netCount() > 1 ? "x "+item.netCount():String.Empty);
+					body.nums[4].setText(item.netCount() < 1 ? "---":String.Empty);
 				}
 			}
 		}
@@ -612,14 +612,14 @@ namespace TCar
 			{
 				if(pmask.isInventory)
 				{
-					StoreItem	size = store.itemGetFocused();
-					string		name = size.icon.caption + (size.netCount() > 1 ? "s":String.Empty);
-					body.name[0].setText(size.netCount() < 1 ? String.Empty:name);
-					body.name[1].setText(size.netCount() > 0 ? String.Empty:name);
+					StoreItem	item = store.itemGetFocused();
+					string		name = item.icon.caption + (item.netCount() > 1 ? "s":String.Empty);
+					body.name[0].setText(item.netCount() < 1 ? String.Empty:name);
+					body.name[1].setText(item.netCount() > 0 ? String.Empty:name);
 
 					for(int c=0; c<body.abouts.Length; c++)
 					{
-						body.abouts[c].setText(size.icon.abouts[c]);
+						body.abouts[c].setText(item.icon.abouts[c]);
 					}
 				}
 				
@@ -1160,10 +1160,10 @@ namespace TCar
 				
 				if(pmask.isInventory)
 				{
-					StoreItem itsize = store.itemGetFocused();
+					StoreItem item = store.itemGetFocused();
 					string action = "Ok";
-					if(itsize.concern == ItemConcern.Owned)		action = "Ok";
-					if(itsize.concern == ItemConcern.Wished)	action = "Wish...";
+					if(item.concern == ItemConcern.Owned)		action = "Ok";
+					if(item.concern == ItemConcern.Wished)	action = "Wish...";
 					butAction.setText(action, 1);
 				}
 
