@@ -750,7 +750,7 @@ namespace TCar
 				int position		= mnt.getPosition();
 
 				head.setTitle(hpage.titleText);
-				string dfe = String.Empty;
+				string sign = String.Empty;
 
 				if(position == 0)
 				{
@@ -773,7 +773,7 @@ namespace TCar
 						if(position > 0)	
 						{
 							body.caps[0].setText("Upgrade to:");
-							dfe = "+";
+							sign = "+";
 						}
 					}
 
@@ -787,7 +787,7 @@ namespace TCar
 					}
 				}
 
-				body.caps[1].setText(mnt.getLevelName() + dfe);
+				body.caps[1].setText(mnt.getLevelName() + sign);
 				body.caps[2].setText(mnt.select.percent+"%");
 			}
 		}
@@ -903,8 +903,8 @@ namespace TCar
 
 		public void computeSize()
 		{
-			const float DFA		= 0.8f;
-			const float DFB		= 0.8f;
+			const float lineStep		= 0.8f;
+			const float infoLineStep		= 0.8f;
 			
 			// target sizes
 			float w			= -1f;
@@ -913,19 +913,19 @@ namespace TCar
 			if(pmask.isInfo)
 			{
 				w			= Mathf.Max(getTextWidth(1), 8f);
-				h			= Mathf.Max(body.lineCount*DFB+1f, 1.5f);
+				h			= Mathf.Max(body.lineCount*infoLineStep+1f, 1.5f);
 			}
 			
 			if(pmask.isAbout)
 			{
 				w			= getTextWidth(1);
-				h			= body.lineCount*DFA-0.4f;
+				h			= body.lineCount*lineStep-0.4f;
 			}
 			
 			if(pmask.isProtectMaintain)
 			{
 				w			= Mathf.Max(getTextWidth(1), 8f) - 0.5f;
-				h			= Mathf.Max(body.lineCount*DFA+2f, 4.5f);
+				h			= Mathf.Max(body.lineCount*lineStep+2f, 4.5f);
 			}
 
 			// initial size (they should be as long as a reasonably filled panel complete with title)
