@@ -320,8 +320,7 @@ namespace TCar
 		int itemGetNextID(int inow, int idelta)
 		{
 			int count = sbrowse.slots ? sbrowse.capacity : sbrowse.count;
-			int iid = Mathf.Clamp(inow + idelta, 0,  count-1);
-			return iid;
+			return Mathf.Clamp(inow + idelta, 0,  count-1);
 		}
 		
 		
@@ -446,9 +445,7 @@ namespace TCar
 		public void activate(int a)
 		{
 			action = a;
-			bool activate = a<1 ? false : true;
-			
-			root.gameObject.SetActive(activate);
+			root.gameObject.SetActive(a >= 1);
 		}
 		
 		void setFlow(PanelFlow state)
@@ -1258,8 +1255,7 @@ namespace TCar
 
 		public bool gotLevel()
 		{
-			int payAmount = getPayAmount();
-			return payAmount == 0;
+			return getPayAmount() == 0;
 		}
 	#endregion
 	#endregion

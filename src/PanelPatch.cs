@@ -13,8 +13,7 @@ public class PanelPatch
     public PanelPatch( GameObject gob )
     {
         go = gob;
-        GameObject[] gobzsprites  = ObjectLoader.loadGameObjects( gob.transform );
-        sprites = ObjectLoader.loadSprites(gobzsprites);
+        sprites = ObjectLoader.loadSprites( ObjectLoader.loadGameObjects( gob.transform ) );
     }
 
     public void setRect( float px, float py, float sx, float sy )
