@@ -342,9 +342,9 @@ namespace TCar
 
 
 			if (useTouch) {
-				int toucheCount = Mathf.Clamp(Input.touchCount, 0, 2);
+				int touchCount = Mathf.Clamp(Input.touchCount, 0, 2);
 
-				for (int i = 0; i < toucheCount; i++) {
+				for (int i = 0; i < touchCount; i++) {
 					Touch touch = Input.touches[i];
 				
 					bool tdown = touch.phase == TouchPhase.Began;
