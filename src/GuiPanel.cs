@@ -320,8 +320,7 @@ namespace TCar
 		int itemGetNextID(int inow, int idelta)
 		{
 			int count = sbrowse.slots ? sbrowse.capacity : sbrowse.count;
-			int iid = Mathf.Clamp(inow + idelta, 0,  count-1);
-			return iid;
+			return Mathf.Clamp(inow + idelta, 0,  count-1);
 		}
 		
 		
@@ -345,12 +344,12 @@ namespace TCar
 			
 			if(pmask.isInventory)
 			{
-				StoreItem size	= store.itemGetFocused();
-				if(size.concern == ItemConcern.Owned)
+				StoreItem item	= store.itemGetFocused();
+				if(item.concern == ItemConcern.Owned)
 				{
 					reaction	= 1;
 				}
-				if(size.concern == ItemConcern.Wished)
+				if(item.concern == ItemConcern.Wished)
 				{
 					reaction	= 2;
 				}
@@ -446,9 +445,7 @@ namespace TCar
 		public void activate(int a)
 		{
 			action = a;
-			bool activate = a<1 ? false : true;
-			
-			root.gameObject.SetActive(activate);
+			root.gameObject.SetActive(a >= 1);
 		}
 		
 		void setFlow(PanelFlow state)
@@ -599,9 +596,9 @@ namespace TCar
 
 				if(pmask.isInventory)
 				{
-					StoreItem size = store.itemGetFocused();
-					body.nums[3].setText(size.netCount() > 1 ? "x "+size.netCount():String.Empty);
-					body.nums[4].setText(size.netCount() < 1 ? "---":String.Empty);
+					StoreItem item = store.itemGetFocused();
+					body.nums[3].setText(item.netCount() > 1 ? "x "+item.netCount():String.Empty);
+					body.nums[4].setText(item.netCount() < 1 ? "---":String.Empty);
 				}
 			}
 		}
@@ -612,14 +609,14 @@ namespace TCar
 			{
 				if(pmask.isInventory)
 				{
-					StoreItem	size = store.itemGetFocused();
-					string		name = size.icon.caption + (size.netCount() > 1 ? "s":String.Empty);
-					body.name[0].setText(size.netCount() < 1 ? String.Empty:name);
-					body.name[1].setText(size.netCount() > 0 ? String.Empty:name);
+					StoreItem	item = store.itemGetFocused();
+					string		name = item.icon.caption + (item.netCount() > 1 ? "s":String.Empty);
+					body.name[0].setText(item.netCount() < 1 ? String.Empty:name);
+					body.name[1].setText(item.netCount() > 0 ? String.Empty:name);
 
 					for(int c=0; c<body.abouts.Length; c++)
 					{
-						body.abouts[c].setText(size.icon.abouts[c]);
+						body.abouts[c].setText(item.icon.abouts[c]);
 					}
 				}
 				
@@ -750,7 +747,7 @@ namespace TCar
 				int position		= mnt.getPosition();
 
 				head.setTitle(hpage.titleText);
-				string dfe = String.Empty;
+				string sign = String.Empty;
 
 				if(position == 0)
 				{
@@ -773,7 +770,7 @@ namespace TCar
 						if(position > 0)	
 						{
 							body.caps[0].setText("Upgrade to:");
-							dfe = "+";
+							sign = "+";
 						}
 					}
 
@@ -787,7 +784,7 @@ namespace TCar
 					}
 				}
 
-				body.caps[1].setText(mnt.getLevelName() + dfe);
+				body.caps[1].setText(mnt.getLevelName() + sign);
 				body.caps[2].setText(mnt.select.percent+"%");
 			}
 		}
@@ -903,8 +900,8 @@ namespace TCar
 
 		public void computeSize()
 		{
-			const float DFA		= 0.8f;
-			const float DFB		= 0.8f;
+			const float lineStep		= 0.8f;
+			const float infoLineStep		= 0.8f;
 			
 			// target sizes
 			float w			= -1f;
@@ -913,19 +910,19 @@ namespace TCar
 			if(pmask.isInfo)
 			{
 				w			= Mathf.Max(getTextWidth(1), 8f);
-				h			= Mathf.Max(body.lineCount*DFB+1f, 1.5f);
+				h			= Mathf.Max(body.lineCount*infoLineStep+1f, 1.5f);
 			}
 			
 			if(pmask.isAbout)
 			{
 				w			= getTextWidth(1);
-				h			= body.lineCount*DFA-0.4f;
+				h			= body.lineCount*lineStep-0.4f;
 			}
 			
 			if(pmask.isProtectMaintain)
 			{
 				w			= Mathf.Max(getTextWidth(1), 8f) - 0.5f;
-				h			= Mathf.Max(body.lineCount*DFA+2f, 4.5f);
+				h			= Mathf.Max(body.lineCount*lineStep+2f, 4.5f);
 			}
 
 			// initial size (they should be as long as a reasonably filled panel complete with title)
@@ -1160,10 +1157,10 @@ namespace TCar
 				
 				if(pmask.isInventory)
 				{
-					StoreItem itsize = store.itemGetFocused();
+					StoreItem item = store.itemGetFocused();
 					string action = "Ok";
-					if(itsize.concern == ItemConcern.Owned)		action = "Ok";
-					if(itsize.concern == ItemConcern.Wished)	action = "Wish...";
+					if(item.concern == ItemConcern.Owned)		action = "Ok";
+					if(item.concern == ItemConcern.Wished)	action = "Wish...";
 					butAction.setText(action, 1);
 				}
 
@@ -1258,8 +1255,7 @@ namespace TCar
 
 		public bool gotLevel()
 		{
-			int payAmount = getPayAmount();
-			return payAmount == 0;
+			return getPayAmount() == 0;
 		}
 	#endregion
 	#endregion
