@@ -5,9 +5,9 @@ using System.Collections.Generic;
 namespace TCar.Save {
 // --- Storage ----------------------------------------------------
 
-	public class Storage1 : MonoBehaviour {
+	public class StorageBehaviour : MonoBehaviour {
 
-		public static Storage1 o;
+		public static StorageBehaviour o;
 
 		// 0..
 
