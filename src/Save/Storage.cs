@@ -108,14 +108,11 @@ namespace TCar.Save {
 			}
 
 			public int getGameIndex() {
-				int i = gameID;  
-				int gid = ( i >= first && i <= last ) ? games[i].gid : -1 ;   
-				return gid; 
+				return ( gameID >= first && gameID <= last ) ? games[gameID].gid : -1 ;
 			}
 
 			public int getPosition() {
-				int i = (int)Mathf.Clamp( now, 0, last );
-				return i;
+				return (int)Mathf.Clamp( now, 0, last );
 			}
 		}
 
@@ -269,8 +266,7 @@ namespace TCar.Save {
 		}
 
 		static void addGamesByFiles() {
-			string persistDataPath = Application.persistentDataPath;
-			string[] files = System.IO.Directory.GetFiles( persistDataPath, "game_*.json" );
+			string[] files = System.IO.Directory.GetFiles( Application.persistentDataPath, "game_*.json" );
 			for( int k = 0 ; k < files.Length ; k++ ) {
 				GameInfo info = new GameInfo( -1 );
 				info.fileLoad( files[k] );
@@ -285,8 +281,7 @@ namespace TCar.Save {
 
 			DateTime dtime = DateTime.Now;
 			for( int k = 0 ; k < size ; k++ ) {
-				DateTime dtime2 = dtime.AddDays( -0.666f * k );
-				GameInfo info = new GameInfo( -1, GameType.Saved, dtime2 );
+				GameInfo info = new GameInfo( -1, GameType.Saved, dtime.AddDays( -0.666f * k ) );
 				info.gid = games.Count;
 				games.Add( info );
 				info.fileSave( 0 );   
