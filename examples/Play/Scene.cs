@@ -309,7 +309,7 @@ namespace TCar.Play
             info("SceneStatic/ObjectSpool/Tree00", "Tree", ObjectClass.Houses, ObjectType.LeafTree, null, 2, new Vector3(4, 0, 5));
         }
 
-        // a store entry as the serializer makes it (no constructor run), its item control set directly (SCENE.md 1.3)
+        // a store entry as the serializer makes it (no constructor run), its item control set directly
         static void stock(StoreControl s, ItemType t, ItemConcern concern, int amount = 1)
         {
             StoreItem si = (StoreItem)RuntimeHelpers.GetUninitializedObject(typeof(StoreItem));
