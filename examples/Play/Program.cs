@@ -211,8 +211,7 @@ namespace TCar.Play
         {
             foreach (TextMesh tm in Object.FindObjectsOfType<TextMesh>())
             {
-                string n = tm.name;
-                if (n.StartsWith("sh")) continue;
+                if (tm.name.StartsWith("sh")) continue;
                 string last;
                 shown.TryGetValue(tm, out last);
                 if (tm.text != last)

@@ -400,7 +400,7 @@ namespace TCar.Play
             rb.drag = 0.5f;
             CarControl cc = add<CarControl>(r);
             add<DamageControl>(r);
-            CarSubControl sub = bus ? (CarSubControl)add<BusControl>(r) : add<MiniControl>(r);
+            CarSubControl sub = bus ? add<BusControl>(r) : add<MiniControl>(r);
 
             // the body rides above the wheels: the wheel colliders touch the ground (Gear), the body box (Body) does not
             float wr = bus ? 0.4f : 0.3f;
@@ -903,7 +903,7 @@ namespace TCar.Play
                 g.type = t;
                 g.label = t == GoodType.None ? "" : t.ToString().Substring(t >= GoodType.GemDiamond ? 3 : 4);   // "Gold", "Diamond"
                 g.group = t >= GoodType.GemDiamond ? GoodGroup.Gems : GoodGroup.Items;
-                if (t > GoodType.None && t < GoodType.GemDiamond) g.item = at("GameCon/Items/" + (ItemType)(int)t).GetComponent<ItemControl>();
+                if (t > GoodType.None && t < GoodType.GemDiamond) g.item = at("GameCon/Items/" + (ItemType)t).GetComponent<ItemControl>();
                 g.vars.arot1 = 90;
                 g.vars.arot2 = 45;
                 g.vars.adrag = 1;
@@ -980,9 +980,7 @@ namespace TCar.Play
                     t[k++] = p; t[k++] = q; t[k++] = p + 1;
                     t[k++] = p + 1; t[k++] = q; t[k++] = q + 1;
                 }
-            Mesh mesh = new Mesh { vertices = v };
-            mesh.triangles = t;
-            return mesh;
+            return new Mesh { vertices = v, triangles = t };
         }
 
         // GameControl and the controllers it holds

@@ -40,9 +40,8 @@ namespace UnityEngine
         static List<Collider> liveColliders()
         {
             var list = new List<Collider>();
-            foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+            foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
             {
-                var c = (Collider)o;
                 if (c.enabled) list.Add(c);
             }
             return list;
@@ -76,7 +75,7 @@ namespace UnityEngine
             var moved = new Dictionary<Transform, Vector3>(new RefEq<Transform>());
             var hitVel = new Dictionary<Transform, Vector3>(new RefEq<Transform>());
             var owners = new List<Transform>();
-            foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) owners.Add(((Rigidbody)o).transform);
+            foreach (Rigidbody rb in Object.FindObjectsOfType(typeof(Rigidbody))) owners.Add(rb.transform);
             for (int i = 0; i < n; i++) if (rbs[i] == null) owners.Add(cols[i].transform);
             foreach (Transform t in owners)
             {
@@ -85,9 +84,8 @@ namespace UnityEngine
             }
 
             // Bodies: gravity, forces, drag, motion, then resting on a collider below.
-            foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
+            foreach (Rigidbody rb in Object.FindObjectsOfType(typeof(Rigidbody)))
             {
-                var rb = (Rigidbody)o;
                 if (rb.isKinematic) { rb.force = Vector3.zero; continue; }
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 rb.velocity += rb.force * dt;
