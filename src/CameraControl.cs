@@ -147,7 +147,7 @@ namespace TCar
         // dir: sign of the first swing; amp: tenths of a degree; phase: degrees; life: frames at 60 fps
         public void add(int axis, int dir, int amp, int freq, int damp, int phase, int life) {
             shakes.Add(new Shake { axis = axis, amp = dir * amp * 0.1f, freq = freq, damp = damp,
-                                   phase = phase * Mathf.PI / 180f, life = life / 60f });
+                                   phase = phase * Mathf.Deg2Rad, life = life / 60f });
         }
         public void apply(Transform tm, float dt) {
             float[] r = new float[3];
