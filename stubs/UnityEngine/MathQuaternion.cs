@@ -47,12 +47,12 @@ namespace UnityEngine
                     ey = Math.Atan2(sx > 0 ? m01 : -m01, m00);
                     ez = 0;
                 }
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
+                return new Vector3(wrap(ex), wrap(ey), wrap(ez));
             }
             set { this = Euler(value); }
         }
 
-        static float Wrap(double rad)
+        static float wrap(double rad)
         {
             float d = (float)(rad * Mathf.Rad2Deg) % 360f;
             if (d < 0) d += 360f;
@@ -75,11 +75,11 @@ namespace UnityEngine
             if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f);
             r = r.normalized;
             Vector3 u = Vector3.Cross(f, r);
-            return FromAxes(r, u, f);
+            return fromAxes(r, u, f);
         }
 
         // Rotation whose matrix has the columns r, u, f.
-        internal static Quaternion FromAxes(Vector3 r, Vector3 u, Vector3 f)
+        internal static Quaternion fromAxes(Vector3 r, Vector3 u, Vector3 f)
         {
             float tr = r.x + u.y + f.z;
             Quaternion q;
