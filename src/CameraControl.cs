@@ -44,7 +44,7 @@ namespace TCar
             skyCam.cam.transform.rotation = mainCam.tm.rotation;
         }
         // V: next view
-        public void applyInputs(CarActions.Item1 key) {
+        public void applyInputs(CarActions.KeyInput key) {
             if (key.down > 0) {
                 mainCam.view = (mainCam.view + 1) % mainCam.views.Length;
             }

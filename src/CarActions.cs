@@ -5,71 +5,71 @@ namespace TCar {
 [Serializable]
 public class CarActions
 {
-    public Item1 arrowL;
-    public Item1 arrowR;
-    public Item1 arrowU;
-    public Item1 arrowD;
-    public Item1 keyA;
-    public Item1 keyL;
-    public Item1 keyN;
-    public Item1 keyR;
-    public Item1 keyC;
-    public Item1 keyD;
-    public Item1 keyE;
-    public Item1 keyT;
-    public Item1 keyV;
-    public Item1 keyEsc;
-    public Item1 keyPause;
-    public Item1 keyA1;
-    public Item1 keyA2;
-    public Item1 keyA3;
-    public Item1 keyA4;
-    public Item1 keyTop;
-    public Item2 sboxH;
-    public Item2 sboxV;
-    public Item2 nav1;
-    public Item2 nav2;
+    public KeyInput arrowL;
+    public KeyInput arrowR;
+    public KeyInput arrowU;
+    public KeyInput arrowD;
+    public KeyInput keyA;
+    public KeyInput keyL;
+    public KeyInput keyN;
+    public KeyInput keyR;
+    public KeyInput keyC;
+    public KeyInput keyD;
+    public KeyInput keyE;
+    public KeyInput keyT;
+    public KeyInput keyV;
+    public KeyInput keyEsc;
+    public KeyInput keyPause;
+    public KeyInput keyA1;
+    public KeyInput keyA2;
+    public KeyInput keyA3;
+    public KeyInput keyA4;
+    public KeyInput keyTop;
+    public TouchInput sboxH;
+    public TouchInput sboxV;
+    public TouchInput nav1;
+    public TouchInput nav2;
     public float turnAuto;
 
     [Serializable]
-    public class Item1 {
+    public class KeyInput {
         public int down;
         public int hold;
         public int up;
     }
 
     [Serializable]
-    public class Item2 {
+    public class TouchInput {
         public int down;
         public int hold;
         public Vector3 spos;
     }
 
     public CarActions() {
-        arrowL = new Item1();
-        arrowR = new Item1();
-        arrowU = new Item1();
-        arrowD = new Item1();
-        keyA = new Item1();
-        keyL = new Item1();
-        keyN = new Item1();
-        keyR = new Item1();
-        keyC = new Item1();
-        keyD = new Item1();
-        keyE = new Item1();
-        keyT = new Item1();
-        keyV = new Item1();
-        keyEsc = new Item1();
-        keyPause = new Item1();
-        keyA1 = new Item1();
-        keyA2 = new Item1();
-        keyA3 = new Item1();
-        keyA4 = new Item1();
-        keyTop = new Item1();
-        sboxH = new Item2();
-        sboxV = new Item2();
-        nav1 = new Item2();
-        nav2 = new Item2();
+        arrowL = new KeyInput();
+        arrowR = new KeyInput();
+        arrowU = new KeyInput();
+        arrowD = new KeyInput();
+        keyA = new KeyInput();
+        keyL = new KeyInput();
+        keyN = new KeyInput();
+        keyR = new KeyInput();
+        keyC = new KeyInput();
+        keyD = new KeyInput();
+        keyE = new KeyInput();
+        keyT = new KeyInput();
+        keyV = new KeyInput();
+        keyEsc = new KeyInput();
+        keyPause = new KeyInput();
+        keyA1 = new KeyInput();
+        keyA2 = new KeyInput();
+        keyA3 = new KeyInput();
+        keyA4 = new KeyInput();
+        keyTop = new KeyInput();
+        sboxH = new TouchInput();
+        sboxV = new TouchInput();
+        nav1 = new TouchInput();
+        nav2 = new TouchInput();
         clear ();
     }
 

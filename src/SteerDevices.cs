@@ -64,7 +64,7 @@ namespace TCar
       ay.go.SetActive(ly != SteerLink.None);
     }
     /**************************************/
-    public void updateState(CarControl cc, CarActions ca, CarActions.Item2 sbox, CarActions.Item2 snav)
+    public void updateState(CarControl cc, CarActions ca, CarActions.TouchInput sbox, CarActions.TouchInput snav)
     {
       if (hand == SteerHand.Off)
       {
