@@ -530,7 +530,7 @@ namespace TCar
     //
     public void arrowCreate(GameObject arrowPrefab, Color color)
     {
-      arrow       = (GameObject) GameObject.Instantiate(arrowPrefab);
+      arrow       = GameObject.Instantiate(arrowPrefab);
       arrow.name  = goCar.name + "Goal";
       arrow.transform.parent = GameObject.Find("CarGoals").transform;
       MeshRenderer[] mr = arrow.GetComponentsInChildren<MeshRenderer>();
