@@ -319,9 +319,9 @@ namespace TCar
         car.sp1 = carRound + carSidVec * Screen.height * 0.05f;
         car.sp2 = carRound + carSidDir * Screen.height * 0.05f;
         joy.sp1 = navSpos;
-        float jy          = joy.sp1.x - joy.sp0.x;
-        float jx          = joy.sp1.y - joy.sp0.y;
-        float joyAngle    = Mathf.Atan2(jx, jy)*180 / Mathf.PI + 90;
+        float jx          = joy.sp1.x - joy.sp0.x;
+        float jy          = joy.sp1.y - joy.sp0.y;
+        float joyAngle    = Mathf.Atan2(jy, jx)*180 / Mathf.PI + 90;
         joy.go2.transform.eulerAngles = new Vector3(0, 0, joyAngle);
         updateGobs(true);
         if (!navHold)
