@@ -295,9 +295,9 @@ namespace TCar
       }
       // setup
       Vector3 carRound  = CarSteering.mainCam.WorldToScreenPoint(cc.gob.transform.position + Vector3.up * 0.25f);
-      Vector3 carMatrix = CarSteering.mainCam.transform.worldToLocalMatrix.MultiplyVector(cc.gob.transform.forward);
-      Vector3 carSidVec = new Vector3(carMatrix.x, carMatrix.z, 0).normalized;
-      Vector3 carSidDir = new Vector3(carMatrix.z, -carMatrix.x, 0).normalized;
+      Vector3 carFacing = CarSteering.mainCam.transform.worldToLocalMatrix.MultiplyVector(cc.gob.transform.forward);
+      Vector3 carSidVec = new Vector3(carFacing.x, carFacing.z, 0).normalized;
+      Vector3 carSidDir = new Vector3(carFacing.z, -carFacing.x, 0).normalized;
       // grab
       if (state == SteerHand.Grab)
       {
