@@ -354,7 +354,7 @@ namespace TCar
         if ((GameSetup.Controls.fingersUsed == 1))
         {
           float norm  = vecJs.magnitude / (Screen.height * 0.24f);
-          float toBrake = 0;
+          float speedPart = 0;
           float delta = norm - 1;
           float adelt = Mathf.Abs(delta);
           float denom = 2.40f;
@@ -362,14 +362,14 @@ namespace TCar
           {
             if (delta < 0)
             {
-              toBrake     = Mathf.Clamp01(-delta * denom);
-              speedAim    = cc.motion.fore.limit.y * toBrake;
+              speedPart   = Mathf.Clamp01(-delta * denom);
+              speedAim    = cc.motion.fore.limit.y * speedPart;
               cc.devs.engine.pedal = 1;
             }
             else
             {
-              toBrake     = Mathf.Clamp01 (delta * denom);
-              speedAim    = cc.motion.fore.limit.x * toBrake;
+              speedPart   = Mathf.Clamp01 (delta * denom);
+              speedAim    = cc.motion.fore.limit.x * speedPart;
             }
             speedSet = true;
           }
