@@ -28,8 +28,7 @@ namespace TCar{
         public Vector3 toGuiPos(Vector3 spos){
             Vector3 vpos = mainCam.ScreenToViewportPoint(spos);
             vpos.z = 1;
-            Vector3 wpos = guiCam.ViewportToWorldPoint(vpos);
-            return wpos;
+            return guiCam.ViewportToWorldPoint(vpos);
         }
     }
 
