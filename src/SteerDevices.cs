@@ -64,7 +64,7 @@ namespace TCar
       ay.go.SetActive(ly != SteerLink.None);
     }
     /**************************************/
-    public void updateState(CarControl cc, CarActions ca, CarActions.Item2 sbox, CarActions.Item2 snav)
+    public void updateState(CarControl cc, CarActions ca, CarActions.TouchInput sbox, CarActions.TouchInput snav)
     {
       if (hand == SteerHand.Off)
       {
@@ -295,9 +295,9 @@ namespace TCar
       }
       // setup
       Vector3 carRound  = CarSteering.mainCam.WorldToScreenPoint(cc.gob.transform.position + Vector3.up * 0.25f);
-      Vector3 carMatrix = CarSteering.mainCam.transform.worldToLocalMatrix.MultiplyVector(cc.gob.transform.forward);
-      Vector3 carSidVec = new Vector3(carMatrix.x, carMatrix.z, 0).normalized;
-      Vector3 carSidDir = new Vector3(carMatrix.z, -carMatrix.x, 0).normalized;
+      Vector3 carFacing = CarSteering.mainCam.transform.worldToLocalMatrix.MultiplyVector(cc.gob.transform.forward);
+      Vector3 carSidVec = new Vector3(carFacing.x, carFacing.z, 0).normalized;
+      Vector3 carSidDir = new Vector3(carFacing.z, -carFacing.x, 0).normalized;
       // grab
       if (state == SteerHand.Grab)
       {
@@ -319,9 +319,9 @@ namespace TCar
         car.sp1 = carRound + carSidVec * Screen.height * 0.05f;
         car.sp2 = carRound + carSidDir * Screen.height * 0.05f;
         joy.sp1 = navSpos;
-        float jy          = joy.sp1.x - joy.sp0.x;
-        float jx          = joy.sp1.y - joy.sp0.y;
-        float joyAngle    = Mathf.Atan2(jx, jy)*180 / Mathf.PI + 90;
+        float jx          = joy.sp1.x - joy.sp0.x;
+        float jy          = joy.sp1.y - joy.sp0.y;
+        float joyAngle    = Mathf.Atan2(jy, jx)*180 / Mathf.PI + 90;
         joy.go2.transform.eulerAngles = new Vector3(0, 0, joyAngle);
         updateGobs(true);
         if (!navHold)
@@ -354,7 +354,7 @@ namespace TCar
         if ((GameSetup.Controls.fingersUsed == 1))
         {
           float norm  = vecJs.magnitude / (Screen.height * 0.24f);
-          float toBrake = 0;
+          float speedPart = 0;
           float delta = norm - 1;
           float adelt = Mathf.Abs(delta);
           float denom = 2.40f;
@@ -362,14 +362,14 @@ namespace TCar
           {
             if (delta < 0)
             {
-              toBrake     = Mathf.Clamp01(-delta * denom);
-              speedAim    = cc.motion.fore.limit.y * toBrake;
+              speedPart   = Mathf.Clamp01(-delta * denom);
+              speedAim    = cc.motion.fore.limit.y * speedPart;
               cc.devs.engine.pedal = 1;
             }
             else
             {
-              toBrake     = Mathf.Clamp01 (delta * denom);
-              speedAim    = cc.motion.fore.limit.x * toBrake;
+              speedPart   = Mathf.Clamp01 (delta * denom);
+              speedAim    = cc.motion.fore.limit.x * speedPart;
             }
             speedSet = true;
           }
