@@ -77,14 +77,14 @@ namespace TCar
     [System.Serializable]
     public class GuiIcons
     {
-        public GuiIcon1 center = new GuiIcon1();
-        public GuiIcon2 dial = new GuiIcon2();
+        public GuiIcon center = new GuiIcon();
+        public GuiDial dial = new GuiDial();
 
-        public GuiIcon1 hand = new GuiIcon1();
+        public GuiIcon hand = new GuiIcon();
 
-        public GuiIcon1 ghand = new GuiIcon1();
-        public GuiIcon1 gclear = new GuiIcon1();
-        public GuiIcon1 gkeep = new GuiIcon1();
+        public GuiIcon ghand = new GuiIcon();
+        public GuiIcon gclear = new GuiIcon();
+        public GuiIcon gkeep = new GuiIcon();
     }
 
     [System.Serializable]
@@ -97,7 +97,7 @@ namespace TCar
 	}
 
     [System.Serializable]
-	public class GuiIcon1
+	public class GuiIcon
 	{
 		public GameObject go;
 		public SpriteRenderer sym;
@@ -106,7 +106,7 @@ namespace TCar
 	}
 
     [System.Serializable]
-	public class GuiIcon2
+	public class GuiDial
 	{
 		public GameObject go;
 		public GameObject ring1;

@@ -541,7 +541,7 @@ namespace TCar.Play
             sp.spriteHomeGlow = new Sprite(); sp.spriteTreeGlow = new Sprite(); sp.spriteCarGlow = new Sprite(); sp.spriteWheel = new Sprite();
 
             // dial, hand, gismo icons, center
-            GuiIcon2 dial = gc.icons.dial;
+            GuiDial dial = gc.icons.dial;
             dial.go = it.dialog;
             dial.ring1 = sprite(h + "/IconDial/Ring1").gameObject;
             dial.ring2 = sprite(h + "/IconDial/Ring2").gameObject;
