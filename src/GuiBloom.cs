@@ -350,7 +350,7 @@ public class BloomNode
 public class BloomNodeText
 {
     public GameObject go;
-    public TreeNodeTexLine[] lines;
+    public BloomNodeTextLine[] lines;
     private BloomNode node;
     private BloomNode naim;
 
@@ -362,9 +362,9 @@ public class BloomNodeText
         if (tgos.Length < 1) {
             Debug.LogError("TreeNodeText(): Found gameObject '"+go+"', but without textline-gameObjects!");
         }
-        lines = new TreeNodeTexLine[tgos.Length];
+        lines = new BloomNodeTextLine[tgos.Length];
         for (int i=0; i<lines.Length; i++)
-            lines[i] = new TreeNodeTexLine(tgos[i]);
+            lines[i] = new BloomNodeTextLine(tgos[i]);
     }
     public void setPos (float px, float py)
     {
@@ -376,7 +376,7 @@ public class BloomNodeText
     }
     public void setAlphas (float a)
     {
-        foreach (TreeNodeTexLine line in lines) {
+        foreach (BloomNodeTextLine line in lines) {
             line.setAlpha(a);
         }
     }
@@ -417,7 +417,7 @@ public class BloomNodeText
     }
 } /* end class */
 
-public class TreeNodeTexLine
+public class BloomNodeTextLine
 {
     public TextMesh tm;
     public TextMesh tm1;
@@ -426,7 +426,7 @@ public class TreeNodeTexLine
     public Color co1;
     public Color co2;
 
-    public TreeNodeTexLine (GameObject tgo)
+    public BloomNodeTextLine (GameObject tgo)
     {
         tm = tgo.GetComponent<TextMesh>();
         tm1 = ObjectLoader.loadGameObject(tgo.transform, "sh1").GetComponent<TextMesh>();
