@@ -186,10 +186,10 @@ namespace TCar
 
         public void setColor(CarHeart ch, float value)
         {
-            bool isFlash = ch.state != CarHeart.State.Flashy;
+            bool isSteady = ch.state != CarHeart.State.Flashy;
 
             heart.color = Color.white;
-            heart.color = isFlash ? grade.color(value) : new Color(1,1,1,ch.alpha);
+            heart.color = isSteady ? grade.color(value) : new Color(1,1,1,ch.alpha);
         }
     }
     
