@@ -91,7 +91,7 @@ namespace TCar
 					continue;
 				// create minimap gismos
 				if (oi.selectable) {
-					GameObject gso = Instantiate (gismoNorm) as GameObject;
+					GameObject gso = Instantiate (gismoNorm);
 					GismoInfo go = gso.GetComponent<GismoInfo> ();
 					gso.transform.Find ("sym1").GetComponent<SpriteRenderer> ().sprite = sp;
 					go.id = gid;
