@@ -92,11 +92,11 @@ namespace TCar
 				// create minimap gismos
 				if (oi.selectable) {
 					GameObject gso = Instantiate (gismoNorm);
-					GismoInfo go = gso.GetComponent<GismoInfo> ();
+					GismoInfo gi = gso.GetComponent<GismoInfo> ();
 					gso.transform.Find ("sym1").GetComponent<SpriteRenderer> ().sprite = sp;
-					go.id = gid;
-					go.oi = oi;
-					go.gtype = GismoType.ThisCar;
+					gi.id = gid;
+					gi.oi = oi;
+					gi.gtype = GismoType.ThisCar;
 					gso.name = "g" + gid.ToString ("00") + suffix;
 					gso.transform.parent = Gismos.transform;
 					gso.transform.localPosition = gismoNorm.transform.localPosition;
