@@ -425,7 +425,7 @@ namespace TCar
     {
       size = 10f;
       rad = 5f;
-      ratio = (float)Screen.width / (float)Screen.height;
+      ratio = (float)Screen.width / Screen.height;
       sy = size;
       sx = size*ratio;
 
