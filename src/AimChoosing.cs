@@ -301,8 +301,7 @@ namespace TCar
       dtime = Timing.dtime;
       for(int i=0;i<gismos.Length;i++)
       {
-        AimGismo g = gismos[i];
-        updateGismoTransform(g);
+        updateGismoTransform(gismos[i]);
       }
     }//updateGismoTransforms
 

@@ -71,8 +71,7 @@ public class GuiBloom
     }
     public void selectPerson (int pid)
     {
-        PersonControl pcon = hcon.persons[pid];
-        PersonMaster.setAimPerson(pcon);
+        PersonMaster.setAimPerson(hcon.persons[pid]);
     }
 
     // SHUTDOWN:
@@ -169,8 +168,7 @@ public class GuiBloom
 		Vector3 sv = new Vector3 (UnityEngine.Screen.width*0.5f, UnityEngine.Screen.height*0.5f, 0);
 		Vector3 gv = gd.mainCamera.ScreenToViewportPoint(sv);
 			gv.z = 1f;
-		Vector3 wp = gd.guiCamera.ViewportToWorldPoint(gv);
-        return wp;
+        return gd.guiCamera.ViewportToWorldPoint(gv);
 	}
 
 	public void activate (int a)
