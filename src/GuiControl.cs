@@ -156,14 +156,11 @@ namespace TCar
 
         public void updateButtons(ChatPage cpage)
         {
-            bool be0 = !cpage.isStoryFirst();
-            bonLeft.go.SetActive(be0);
+            bonLeft.go.SetActive(!cpage.isStoryFirst());
 
-            bool be1 = !cpage.isStoryFinal();
-            bonRight.go.SetActive(be1);
+            bonRight.go.SetActive(!cpage.isStoryFinal());
 
-            bool be2 = cpage.isStoryFinal();
-            bonEnd.go.SetActive(be2);
+            bonEnd.go.SetActive(cpage.isStoryFinal());
         }
 
     }
