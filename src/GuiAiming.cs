@@ -91,12 +91,12 @@ namespace TCar
 					continue;
 				// create minimap gismos
 				if (oi.selectable) {
-					GameObject gso = Instantiate (gismoNorm) as GameObject;
-					GismoInfo go = gso.GetComponent<GismoInfo> ();
+					GameObject gso = Instantiate (gismoNorm);
+					GismoInfo gi = gso.GetComponent<GismoInfo> ();
 					gso.transform.Find ("sym1").GetComponent<SpriteRenderer> ().sprite = sp;
-					go.id = gid;
-					go.oi = oi;
-					go.gtype = GismoType.ThisCar;
+					gi.id = gid;
+					gi.oi = oi;
+					gi.gtype = GismoType.ThisCar;
 					gso.name = "g" + gid.ToString ("00") + suffix;
 					gso.transform.parent = Gismos.transform;
 					gso.transform.localPosition = gismoNorm.transform.localPosition;

@@ -71,8 +71,7 @@ public class GuiBloom
     }
     public void selectPerson (int pid)
     {
-        PersonControl pcon = hcon.persons[pid];
-        PersonMaster.setAimPerson(pcon);
+        PersonMaster.setAimPerson(hcon.persons[pid]);
     }
 
     // SHUTDOWN:
@@ -169,8 +168,7 @@ public class GuiBloom
 		Vector3 sv = new Vector3 (UnityEngine.Screen.width*0.5f, UnityEngine.Screen.height*0.5f, 0);
 		Vector3 gv = gd.mainCamera.ScreenToViewportPoint(sv);
 			gv.z = 1f;
-		Vector3 wp = gd.guiCamera.ViewportToWorldPoint(gv);
-        return wp;
+        return gd.guiCamera.ViewportToWorldPoint(gv);
 	}
 
 	public void activate (int a)
@@ -350,7 +348,7 @@ public class BloomNode
 public class BloomNodeText
 {
     public GameObject go;
-    public TreeNodeTexLine[] lines;
+    public BloomNodeTextLine[] lines;
     private BloomNode node;
     private BloomNode naim;
 
@@ -362,9 +360,9 @@ public class BloomNodeText
         if (tgos.Length < 1) {
             Debug.LogError("TreeNodeText(): Found gameObject '"+go+"', but without textline-gameObjects!");
         }
-        lines = new TreeNodeTexLine[tgos.Length];
+        lines = new BloomNodeTextLine[tgos.Length];
         for (int i=0; i<lines.Length; i++)
-            lines[i] = new TreeNodeTexLine(tgos[i]);
+            lines[i] = new BloomNodeTextLine(tgos[i]);
     }
     public void setPos (float px, float py)
     {
@@ -376,7 +374,7 @@ public class BloomNodeText
     }
     public void setAlphas (float a)
     {
-        foreach (TreeNodeTexLine line in lines) {
+        foreach (BloomNodeTextLine line in lines) {
             line.setAlpha(a);
         }
     }
@@ -417,7 +415,7 @@ public class BloomNodeText
     }
 } /* end class */
 
-public class TreeNodeTexLine
+public class BloomNodeTextLine
 {
     public TextMesh tm;
     public TextMesh tm1;
@@ -426,7 +424,7 @@ public class TreeNodeTexLine
     public Color co1;
     public Color co2;
 
-    public TreeNodeTexLine (GameObject tgo)
+    public BloomNodeTextLine (GameObject tgo)
     {
         tm = tgo.GetComponent<TextMesh>();
         tm1 = ObjectLoader.loadGameObject(tgo.transform, "sh1").GetComponent<TextMesh>();
