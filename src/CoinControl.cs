@@ -99,7 +99,7 @@ namespace TCar
 			}
 
 			if(state == CoinState.Fading)
-			{	float cd = Mathf.Clamp01(Mathf.Cos(vars.x * 3.1415927f/3f) * 1.8f);
+			{	float cd = Mathf.Clamp01(Mathf.Cos(vars.x * Mathf.PI/3f) * 1.8f);
 				if(cd < 0.75f)
 				{	vars.charge = 0f;// make it visually disappear at next Process
 				}

@@ -52,8 +52,8 @@ namespace TCar
 		{
 			set(
 				worldPos,
-				UnityEngine.Random.onUnitSphere * 3.1415927f,
-				UnityEngine.Random.onUnitSphere * 3.1415927f * 2f,
+				UnityEngine.Random.onUnitSphere * Mathf.PI,
+				UnityEngine.Random.onUnitSphere * Mathf.PI * 2f,
 				1.5f
 			);
 			activate(1);
@@ -69,9 +69,9 @@ namespace TCar
 			{	activate(0);// end of life
 			}
 
-			float cos = 2f/3f * 3.1415927f;
-			float cd = Mathf.Clamp01(Mathf.Sin(x * cos) * 1.2f);
-			float d = 0.05f + Mathf.Clamp01(Mathf.Sin(x * cos)) * 0.4f;
+			float freq = 2f/3f * Mathf.PI;
+			float cd = Mathf.Clamp01(Mathf.Sin(x * freq) * 1.2f);
+			float d = 0.05f + Mathf.Clamp01(Mathf.Sin(x * freq)) * 0.4f;
 			lpos.x = Mathf.Sin(rota.x) * d;
 			lpos.y = Mathf.Sin(rota.y) * d;
 			lpos.z = Mathf.Sin(rota.z) * d;
