@@ -20,16 +20,12 @@ namespace TCar
 
 		public static IconControl getIcon(IconType t)
 		{
-			int            i = (int) t;
-			IconControl icon = icons[i];
-			return icon;
+			return icons[(int) t];
 		}
 
 		public static Sprite getSpriteOf(IconType t)
 		{
-			int            i = (int) t;
-			IconControl icon = icons[i];
-			return icon.sprite;
+			return icons[(int) t].sprite;
 		}
 //..............................................................
 // Load

@@ -22,9 +22,7 @@ namespace TCar
 
 		public static ItemControl itemControl(ItemType t)
 		{
-			int             i = (int) t;
-			ItemControl icon = items[i];
-			return icon;
+			return items[(int) t];
 		}
 //..............................................................
 // Load
@@ -34,10 +32,10 @@ namespace TCar
 			int i = 0;
 			Transform root = ObjectLoader.findTransform(GamePath.GameCon + "Items");
 			foreach(Transform tr in root)
-			{	ItemControl icon = tr.GetComponent<ItemControl>();
-				if(icon != null)
-				{	icon.init(i++);
-					items.Add(icon);
+			{	ItemControl item = tr.GetComponent<ItemControl>();
+				if(item != null)
+				{	item.init(i++);
+					items.Add(item);
 				}
 			}
 		}

@@ -23,9 +23,7 @@ namespace TCar
 
 		public static MissionControl missionControl(MissionType t)
 		{
-			int                i = (int) t;
-			MissionControl icon = missions[i];
-			return icon;
+			return missions[(int) t];
 		}
 ////-------------------------------------------
 // Load
@@ -35,10 +33,10 @@ namespace TCar
 			int i = 0;
 			Transform root = ObjectLoader.findTransform(GamePath.GameCon + "Missions");
 			foreach(Transform tr in root)
-			{	MissionControl icon = tr.GetComponent<MissionControl>();
-				if(icon != null)
-				{	icon.init(i++);
-					missions.Add(icon);
+			{	MissionControl mission = tr.GetComponent<MissionControl>();
+				if(mission != null)
+				{	mission.init(i++);
+					missions.Add(mission);
 				}
 			}
 		}
