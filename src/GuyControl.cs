@@ -200,9 +200,7 @@ public class GuyControl : MonoBehaviour
 	// get out waits for 1 second delay each...
 	private bool guyLeavesBus()
 		{
-		bool a = ( bus.flags.hasStopped && bus.flags.doorsOpen && bus.flags.doorsFree );
-		bool b = a && bus.guys.leaveTicker();
-		return b;
+		return bus.flags.hasStopped && bus.flags.doorsOpen && bus.flags.doorsFree && bus.guys.leaveTicker();
 		}
 
 

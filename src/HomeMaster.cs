@@ -49,8 +49,7 @@ namespace TCar
 		public static HomeControl getAimHome()
 		{
 			ObjectInfo        oi = ObjectMaster.getMyAimInfo();
-			HomeControl hcon = (oi.oclass == ObjectClass.Houses) ? (HomeControl) oi.ocon : null;
-			return hcon;
+			return (oi.oclass == ObjectClass.Houses) ? (HomeControl) oi.ocon : null;
 		}
 		//-------------------------------------------------------
 		// Load Homes

@@ -90,8 +90,7 @@ namespace TCar
 
 		private ObjectInfo getObjectInfo(Collider c)
 		{
-			ObjectInfo oi = c.gameObject.GetComponentInParent<ObjectInfo>();
-			return oi;
+			return c.gameObject.GetComponentInParent<ObjectInfo>();
 		}
 
 

@@ -66,9 +66,8 @@ public class Scoring
 	{
 		Vector3 spos = mainCam.WorldToViewportPoint(wpos);
 		spos.z = 1f;
-		Vector3 r = guiCam.ViewportToWorldPoint(spos);
 
-		return r;
+		return guiCam.ViewportToWorldPoint(spos);
 	}
 }
 
