@@ -50,10 +50,10 @@ namespace TCar
 			updateContacts(co);
 			int    count = co.contacts.Length;
 			float  speed = co.relativeVelocity.magnitude;
-			Vector3 velly= gameObject.GetComponent<Rigidbody>().velocity;
+			Vector3 vel  = gameObject.GetComponent<Rigidbody>().velocity;
 
-			float dot = Vector3.Dot(velly.normalized, velLast.normalized);
-			velLast = velly;
+			float dot = Vector3.Dot(vel.normalized, velLast.normalized);
+			velLast = vel;
 			float ndv = 1f - dot;
 
 
