@@ -244,9 +244,9 @@ public class HomeMaintenance : HomeProperty
 		// pay for percent change
 		float percentLeap = select.percent - percent;
 		// pay for extra over 100%
-		float lowerLeap = select.percent > 100 ? select.percent - percent : 0;
+		float extraLeap = select.percent > 100 ? select.percent - percent : 0;
 
-		float costs = leapLevel + percentLeap + lowerLeap;
+		float costs = leapLevel + percentLeap + extraLeap;
 
 		// opening paid by fee
 		float top = costs < 0f & select.level == 0 ? 0f : 1f;
