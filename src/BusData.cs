@@ -122,23 +122,23 @@ public class BusDoors
 	public void updateState()
 		{
 		BusDoorsState curState = state;
-		bool stateChange_L = stateChange;
+		bool change = stateChange;
 		stateChange = false;
 
-		if( curState == BusDoorsState.Closed  && stateChange_L ) gotoState( BusDoorsState.Opening );
+		if( curState == BusDoorsState.Closed  && change ) gotoState( BusDoorsState.Opening );
 
 		if( curState == BusDoorsState.Opening )
 			{
-			if( stateChange_L )       gotoState( BusDoorsState.Closing );
+			if( change )              gotoState( BusDoorsState.Closing );
 			if( angle.gate[ 8 ].hit ) gotoState( BusDoorsState.Open );
 			if( angle.gate[ 2 ].hit ) Sounds.play( Sound.BusDoorsOpen12, 0.6f );
 			}
 
-		if( curState == BusDoorsState.Open    && stateChange_L ) gotoState( BusDoorsState.Closing );
+		if( curState == BusDoorsState.Open    && change ) gotoState( BusDoorsState.Closing );
 
 		if( curState == BusDoorsState.Closing )
 			{
-			if( stateChange_L )       gotoState( BusDoorsState.Opening );
+			if( change )              gotoState( BusDoorsState.Opening );
 			if( angle.gate[ 0 ].hit ) gotoState( BusDoorsState.Closed );
 			if( angle.gate[ 1 ].hit ) Sounds.play( Sound.BusDoorsClose12, 1f );
 			}
