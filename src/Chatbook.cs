@@ -84,7 +84,7 @@ public class ChatPage
 	{
 	public int 			pid;
 	public ChatPage 	next;
-	public ChatPage  	prevs;
+	public ChatPage  	prev;
 	public ChatPagePos 	pos;
 	public ChatPageType type;
 	public List<string> 	text;
@@ -95,7 +95,7 @@ public class ChatPage
 		{
 		this.pid = pid;
 		next = null;
-		prevs = null;
+		prev = null;
 		pos  = ChatPagePos.None; 
 		type = pageType;
 		text = new List<string>( );
@@ -113,11 +113,11 @@ public class ChatPage
 	public void setLinks( ChatPage prePage, ChatPage nexPage )
 		{
 		next = nexPage;
-		prevs = prePage;
+		prev = prePage;
 
-		if( prevs == null && next != null ) pos = ChatPagePos.Top;
-		if( prevs != null && next != null ) pos = ChatPagePos.Mid;
-		if( prevs != null && next == null ) pos = ChatPagePos.End;
+		if( prev == null && next != null ) pos = ChatPagePos.Top;
+		if( prev != null && next != null ) pos = ChatPagePos.Mid;
+		if( prev != null && next == null ) pos = ChatPagePos.End;
 		}
 
 

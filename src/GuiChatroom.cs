@@ -187,11 +187,11 @@ public class GuiChatroom : MonoBehaviour
 		{
 			if (flow.stateC == ChatFlow.PersonSpeaks) {
 				if (page.isStoryFollow()) {
-					cbook.gotoPage (page.prevs, browser);
+					cbook.gotoPage (page.prev, browser);
                     enterFlowState(ChatFlow.PersonSpeaks);
 				}
 				if (page.isQuestion()) {
-					cbook.gotoPage (page.prevs, browser);
+					cbook.gotoPage (page.prev, browser);
                     enterFlowState(ChatFlow.PersonSpeaks);
 				}
 			}
