@@ -69,7 +69,7 @@ namespace TCar
 	#endregion
 	//-------------------
 	//-------------------
-	#region GUY_BUSTRIP
+	#region GUY_MOVE
 	[System.Serializable]
 	public class GuyMove 
 		{
