@@ -8,7 +8,7 @@ namespace TCar
     {
         public static GameControl o;
 
-        public TCar.Menu.Menu1 menuCon;
+        public TCar.Menu.MenuBehaviour menuCon;
         public CarsControl carsCon;
         public SoundControl audioCon;
         public GuiControl guiCon;

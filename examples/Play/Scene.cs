@@ -785,11 +785,11 @@ namespace TCar.Play
             foreach (string p in ps) sprite(path + "/" + p);
         }
 
-        // the menu pages (MPath) under the Menu1 object, just in front of the GUI camera; buttons are hit on layer Menu
+        // the menu pages (MPath) under the MenuBehaviour object, just in front of the GUI camera; buttons are hit on layer Menu
         static void buildMenu()
         {
             at("Menu").transform.position = new Vector3(5000, 0, 0.8f);
-            add<Menu1>("Menu");
+            add<MenuBehaviour>("Menu");
             string z = "Menu/pZero/Buttons/";
             mbutton(z + "downStd", MButtonKind.Std, "", 0, 0);
             mbutton(z + "downDuo1", MButtonKind.Dub1, "", 0, 0);
@@ -989,7 +989,7 @@ namespace TCar.Play
         static void buildControl(CarsControl cars, GuiControl gui, GuiDialogs dia)
         {
             GameControl g = add<GameControl>("GameControl");
-            g.menuCon = at("Menu").GetComponent<Menu1>();
+            g.menuCon = at("Menu").GetComponent<MenuBehaviour>();
             g.carsCon = cars;
             g.audioCon = at("Sounds").GetComponent<SoundControl>();
             g.guiCon = gui;

@@ -10,7 +10,7 @@ public bool leave; // set by a page to leave the menu and return to the game
 
 public static class MenuCon {
 
-public static Menu1 o;
+public static MenuBehaviour o;
 public static MPages pages;
 public static MBrowser browser;
 public static MenuActions actions;

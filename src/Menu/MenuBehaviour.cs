@@ -3,7 +3,7 @@ using UnityEngine;
 namespace TCar.Menu {
 
 // The menu's component: its transform holds the page trees pZero, pStart, pChoose, pSetup, pInGame, pConfirm
-public class Menu1 : MonoBehaviour {
+public class MenuBehaviour : MonoBehaviour {
     private void Awake() {
         MenuCon.o = this;
     }
