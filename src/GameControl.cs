@@ -400,9 +400,9 @@ namespace TCar
             }
         }
         private static void startBonWave(int count) {
-            GameCar gui = getMyCar();
-            Transform tm = gui.cc.transform;
-            float ht = gui.oi.heights.z + 0.3f;
+            GameCar myCar = getMyCar();
+            Transform tm = myCar.cc.transform;
+            float ht = myCar.oi.heights.z + 0.3f;
             BonPopper.o.newWave(PopType.CarGoods, PopKind.List, PopRun.Atomic, tm, count, 4f, ht);
         }
         public static void selectNext() {
@@ -662,15 +662,15 @@ namespace TCar
 
             for (int i = 0; i < o.freeCoins.coins.Length; i++) {
                 SaveCoin sc = o.freeCoins.coins[i];
-                CoinControl jc = coins.items[sc.index];
-                jc.import(sc);
-                coins.free.AddLast(jc);
+                CoinControl cc = coins.items[sc.index];
+                cc.import(sc);
+                coins.free.AddLast(cc);
             }
             for (int i = 0; i < o.usedCoins.coins.Length; i++) {
                 SaveCoin sc = o.usedCoins.coins[i];
-                CoinControl jc = coins.items[sc.index];
-                jc.import(sc);
-                coins.used.AddLast(jc);
+                CoinControl cc = coins.items[sc.index];
+                cc.import(sc);
+                coins.used.AddLast(cc);
             }
         }
         public void updateFrame(GameObject source) {
@@ -948,11 +948,11 @@ namespace TCar
                 }
             }
             if (cat == 2) {
-                int day = UnityEngine.Random.Range(1, 3);
-                if (day == 1) {
+                int typ = UnityEngine.Random.Range(1, 3);
+                if (typ == 1) {
                     return GoodType.GemDiamond;
                 }
-                if (day == 2) {
+                if (typ == 2) {
                     return GoodType.GemStar5;
                 }
             }
