@@ -436,8 +436,7 @@ namespace TCar
             return CarsControl.o.cars[cid].cc;
         }
         public static bool unloadItem(ItemType type) {
-            bool result = selector.getMyCar().cc.store.unloadItem(type);
-            return result;
+            return selector.getMyCar().cc.store.unloadItem(type);
         }
         public static bool collectGood(GoodControl gc) {
             bool result = false;

@@ -206,7 +206,6 @@ public void applyChanges() {
 		// set new "skin" (look commanded by GKC)
 		if (events.newSkin) {
 			events.newSkin = false;
-			MButton bskin = this.bskin;
 			
 			// transfer values from button
 			if (b1.tm != null) b1.reskin (bskin.b1);
@@ -230,7 +229,6 @@ public void applyChanges() {
 		// set new "skin" (look commanded by GKC)
 		if (events.newSkin) {
 			events.newSkin = false;
-			MButton bskin = this.bskin;
 			
 			// transfer values from button
 			if (b1.tm != null) b1.reskin (bskin.b1);
