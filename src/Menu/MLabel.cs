@@ -14,10 +14,10 @@ public MLabelPart text = new MLabelPart();
 public MLabel() {}
 
 public void init (MenuPage page, string path) {
-	Transform tm = MenuCon.o.transform;
+	Transform tr = MenuCon.o.transform;
 	
 	// get transforms
-	this.tm = tm.Find(path);
+	this.tm = tr.Find(path);
 	
 	if (this.tm != null) {
 		text.init (this.tm, "text", 0);

@@ -97,11 +97,11 @@ public void buttonsPrepare() {
 	}
 
 public void updateScrolls() {
-	bool num = GameShow.games.Count > 5;
+	bool show = GameShow.games.Count > 5;
 	
 	// show/hide scrolls
-	bupp.tm.gameObject.SetActive (num);
-	bdown.tm.gameObject.SetActive (num);
+	bupp.tm.gameObject.SetActive (show);
+	bdown.tm.gameObject.SetActive (show);
 	}
 
 public void buttonsRoll (float direction, int smooth) {
