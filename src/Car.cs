@@ -583,21 +583,21 @@ namespace TCar
     //
     public void updateRoads(CarDirection direction)
     {
-      GameObject  tartgo = roads.now ;
-      if(roads.left   != null & direction.favored == CarDirections.Left)   tartgo = roads.left;
-      if(roads.middle != null & direction.favored == CarDirections.Ahead)  tartgo = roads.middle;
-      if(roads.right  != null & direction.favored == CarDirections.Right)  tartgo = roads.right;
+      GameObject  target = roads.now ;
+      if(roads.left   != null & direction.favored == CarDirections.Left)   target = roads.left;
+      if(roads.middle != null & direction.favored == CarDirections.Ahead)  target = roads.middle;
+      if(roads.right  != null & direction.favored == CarDirections.Right)  target = roads.right;
       //
-      if(tartgo != null && (tartgo != roads.now | update))
+      if(target != null && (target != roads.now | update))
       {
-        float   wheres = Vector3.Dot(goCar.transform.forward, tartgo.transform.forward);
-        float   wayssp = Mathf.Sign(wheres);  
-        arrow.transform.position = tartgo.transform.position + tartgo.transform.right * 0.45f * wayssp + Vector3.up * 0.1f;
-        arrow.transform.rotation = tartgo.transform.rotation;
-        if(wayssp < 0) arrow.transform.Rotate(0, 180, 0);
+        float   along = Vector3.Dot(goCar.transform.forward, target.transform.forward);
+        float   side  = Mathf.Sign(along);  
+        arrow.transform.position = target.transform.position + target.transform.right * 0.45f * side + Vector3.up * 0.1f;
+        arrow.transform.rotation = target.transform.rotation;
+        if(side < 0) arrow.transform.Rotate(0, 180, 0);
         //
         update    = false;
-        roads.now = tartgo;
+        roads.now = target;
       }
     }
   }

@@ -181,13 +181,13 @@ namespace TCar
       {
         if (ax.on)
         {
-          float yammy = knob.go.transform.position.y - pivo.go.transform.position.y;
-          addAction(cc, ax, yammy);
+          float dy = knob.go.transform.position.y - pivo.go.transform.position.y;
+          addAction(cc, ax, dy);
         }
         if (ay.on)
         {
-          float xammy = knob.go.transform.position.x - pivo.go.transform.position.x;
-          addAction(cc, ay, xammy);
+          float dx = knob.go.transform.position.x - pivo.go.transform.position.x;
+          addAction(cc, ay, dx);
         }
       }
     }
@@ -209,18 +209,18 @@ namespace TCar
       if (axis.link == SteerLink.Speed)
       {
         float write = Mathf.Clamp(Mathf.Abs(amp) - hold, 0, 1000) * Mathf.Sign(amp);
-        float limno = Mathf.Clamp(write / fsizy, -1, 1);
-        float limbo = Mathf.Clamp(write / hsizy, -1, 1);
+        float limitFore = Mathf.Clamp(write / fsizy, -1, 1);
+        float limitBack = Mathf.Clamp(write / hsizy, -1, 1);
         if (write > 0)
         {
           speedSet = true;
-          speedAim = cc.motion.fore.limit.y * limno;
+          speedAim = cc.motion.fore.limit.y * limitFore;
           cc.devs.engine.pedal = 1;
         }
         if (write < 0)
         {
           speedSet = true;
-          speedAim = cc.motion.fore.limit.x * -limbo;
+          speedAim = cc.motion.fore.limit.x * -limitBack;
         }
       }
     }
