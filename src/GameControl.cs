@@ -149,7 +149,7 @@ namespace TCar
     }
 
     public class GameCon {
-        public delegate void InitFoo();
+        public delegate void InitMethod();
 
         public static bool swapMode;
         public static bool swapPause;
@@ -159,7 +159,7 @@ namespace TCar
         public static int logLevel;
         public static bool started = false;
 
-        public static void init(InitFoo init, string name) {
+        public static void init(InitMethod init, string name) {
             if (logLevel > 0) {
                 Debug.Log("GameCon.Init() " + name + "...");
             }
