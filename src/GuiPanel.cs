@@ -901,7 +901,7 @@ namespace TCar
 		public void computeSize()
 		{
 			const float lineStep		= 0.8f;
-			const float infoLineStep		= 0.8f;
+			const float infoLineStep	= 0.8f;
 			
 			// target sizes
 			float w			= -1f;
